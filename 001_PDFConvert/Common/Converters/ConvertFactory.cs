@@ -1,0 +1,24 @@
+using System;
+using PDFConvert.Common.Enums;
+
+namespace PDFConvert.Common.Converters
+{
+    public static class ConvertFactory
+    {
+        /// <summary>
+        /// 该转换类型的转换器
+        /// </summary>
+        public static AbstractConvert CreateConvert(ConvertFormat format)
+        {
+            switch (format)
+            {
+                case ConvertFormat.Compress:
+                    return new PdfCompress();
+                case ConvertFormat.Stamp:
+                    return new PdfStamp();
+                default:
+                    throw new NotSupportedException("不支持的转换类型: " + format);
+            }
+        }
+    }
+}
