@@ -1,0 +1,78 @@
+using PDFConvert.Common;
+using PDFConvert.Common.Converters;
+using PDFConvert.Common.Enums;
+using PDFConvert.Common.Models;
+using SkiaSharp;
+using Xunit;
+
+namespace PDFConvert.Tests
+{
+    public class PdfStampTests
+    {
+        /// <summary>Pixels that are not white within the given fractions of the page.</summary>
+        private static int InkIn(SKBitmap bitmap, double left, double top, double right, double bottom)
+        {
+            int count = 0;
+            for (int y = (int)(top * bitmap.Height); y < (int)(bottom * bitmap.Height); y++)
+                for (int x = (int)(left * bitmap.Width); x < (int)(right * bitmap.Width); x++)
+                    if (bitmap.GetPixel(x, y).Red < 240) count++;
+            return count;
+        }
+
+        [Fact]
+        public void TextStampMarksItsCornerOnly()
+        {
+            var dir = TestFiles.NewFolder();
+            var item = new ItemInfomation { SourceFilePath = TestFiles.MakePdf(dir, "blank.pdf", 2), FileConvertPath = dir, TotalPages = 2 };
+            var stamp = (PdfStamp)ConvertFactory.CreateConvert(ConvertFormat.Stamp);
+            stamp.TextStampValue = "STAMP";
+            stamp.Location = WatermarkSettingsLocation.TopLeft;
+            stamp.IsNeedToAddStamp = false;
+            string error = "";
+
+            Assert.True(stamp.Convert(item, ref error), error);
+
+            Assert.EndsWith(".pdf", item.FileConvertPath);
+            using var page = TestFiles.Render(item.FileConvertPath, 1);
+            Assert.True(InkIn(page, 0, 0, 0.4, 0.2) > 50);
+            Assert.Equal(0, InkIn(page, 0.5, 0.5, 1, 1));
+        }
+
+        [Fact]
+        public void GetAllImageAsyncRendersTheFirstPageToPng()
+        {
+            var dir = TestFiles.NewFolder();
+            var item = new ItemInfomation { SourceFilePath = TestFiles.MakePdf(dir, "two.pdf", 2), TotalPages = 2 };
+            var stamp = new PdfStamp();
+            stamp.InitPageList(item, true);
+
+            var picture = stamp.GetAllImageAsync(item, Path.Combine(dir, "preview"), PicFormat.PNG, 30, null, 1).Result;
+
+            Assert.Single(Directory.GetFiles(Path.Combine(dir, "preview")));
+            using var bitmap = SKBitmap.Decode(picture);
+            Assert.Equal(SKEncodedImageFormat.Png, SKCodec.Create(picture).EncodedFormat);
+            Assert.Equal(Math.Round(595 * 30 / 72.0), bitmap.Width, 1.0);
+        }
+
+        [Fact]
+        public void CompressOutputCarriesTheTrialWatermarkOnlyWhenNeeded()
+        {
+            var dir = TestFiles.NewFolder();
+            var source = TestFiles.MakePdf(dir, "blank.pdf", 1);
+            Globals.WaterContent = "TRIAL";
+            int Ink(bool isNeedToAddStamp)
+            {
+                var converter = ConvertFactory.CreateConvert(ConvertFormat.Compress);
+                converter.IsNeedToAddStamp = isNeedToAddStamp;
+                var item = new ItemInfomation { SourceFilePath = source, FileConvertPath = dir };
+                string error = "";
+                Assert.True(converter.Convert(item, ref error), error);
+                using var page = TestFiles.Render(item.FileConvertPath);
+                return InkIn(page, 0, 0, 1, 1);
+            }
+
+            Assert.True(Ink(true) > 50);
+            Assert.Equal(0, Ink(false));
+        }
+    }
+}
