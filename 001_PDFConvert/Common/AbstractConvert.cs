@@ -78,29 +78,7 @@ namespace PDFConvert.Common
         /// </summary>
         public virtual bool Convert(ItemInfomation item, ref string error)
         {
-            var gate = SystemInfos.Singleton.ActionForNonmemberAchieve;
-            if (gate != null && !gate(this))
-            {
-                item.Status = StatusType.Cancel;
-                return true;
-            }
-            try
-            {
-                item.PersentValue = 0;
-                ConvertFile(item);
-                if (!IsStopped(item))
-                {
-                    item.PersentValue = 100;
-                }
-                return true;
-            }
-            catch (Exception ex)
-            {
-                item.Error = ex;
-                item.Status = StatusType.Failure;
-                error = item.SourceFilePath + ": " + ex.Message;
-                return false;
-            }
+            return Run(new[] { item }, () => ConvertFile(item), ref error);
         }
 
         /// <summary>
@@ -114,6 +92,45 @@ namespace PDFConvert.Common
                 result &= Convert(item, ref error);
             }
             return result;
+        }
+
+        /// <summary>
+        /// 经试用拦截后执行 convert：拒绝时这些文件的状态为 Cancel；异常时为 Failure(Error 为异常)，返回 false
+        /// </summary>
+        protected bool Run(ItemInfomation[] items, Action convert, ref string error)
+        {
+            var gate = SystemInfos.Singleton.ActionForNonmemberAchieve;
+            if (gate != null && !gate(this))
+            {
+                foreach (var item in items)
+                {
+                    item.Status = StatusType.Cancel;
+                }
+                return true;
+            }
+            try
+            {
+                foreach (var item in items)
+                {
+                    item.PersentValue = 0;
+                }
+                convert();
+                foreach (var item in items.Where(x => !IsStopped(x)))
+                {
+                    item.PersentValue = 100;
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                foreach (var item in items)
+                {
+                    item.Error = ex;
+                    item.Status = StatusType.Failure;
+                }
+                error = items[0].SourceFilePath + ": " + ex.Message;
+                return false;
+            }
         }
 
         /// <summary>

@@ -16,6 +16,10 @@ namespace PDFConvert.Common.Converters
                     return new PdfCompress();
                 case ConvertFormat.Stamp:
                     return new PdfStamp();
+                case ConvertFormat.PdfSplit:
+                    return new PdfSplit();
+                case ConvertFormat.RotatePage:
+                    return new Img2Pdf();
                 default:
                     throw new NotSupportedException("不支持的转换类型: " + format);
             }
