@@ -14,6 +14,10 @@ namespace PDFConvert.Common.Converters
             {
                 case ConvertFormat.Compress:
                     return new PdfCompress();
+                case ConvertFormat.ofc_word:
+                case ConvertFormat.ofc_excel:
+                case ConvertFormat.ofc_ppt:
+                    return new OfficeCompress(format);
                 case ConvertFormat.Stamp:
                     return new PdfStamp();
                 case ConvertFormat.PdfSplit:
