@@ -1,5 +1,4 @@
 using ValdeLia.Dialogs;
-using ValdeLia.Factory;
 using ValdeLia.Helper;
 using ValdeLia.Model;
 using ValdeLia.Utility.General;
@@ -7,10 +6,7 @@ using ValdeLia.Utility.SoftUtility;
 using PDFConvert.Common;
 using PDFConvert.Common.Converters;
 using PDFConvert.Common.Enums;
-using PDFConvert.Common.Helpers;
 using PDFConvert.Common.Models;
-using PDFConvert.Views;
-using PDFConvert.Views.Dialogs;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
@@ -610,11 +606,11 @@ namespace PDFConvert
         /// 弹出提示窗体
         /// </summary>
         /// <param name="msg"></param>
-        /// <param name="isShowCancel"></param>
+        /// <param name="IsShowDialog"></param>
         /// <returns></returns>
-        public static bool ShowMessage(string msg, bool isShowCancel = false)
+        public static bool ShowMessage(string msg, bool IsShowDialog = false)
         {
-            if (isShowCancel)
+            if (IsShowDialog)
             {
                 return DlgMessage.OkCancel(msg, "提示");
             }

@@ -214,6 +214,8 @@ namespace PDFConvert
 
             //压缩文件大小
             NumEdit.Value = SystemInfos.Singleton.CompressionStrength;
+            CompressMode.SelectedIndex = (int)SystemInfos.Singleton.CompressionMode;
+            CompressStrength.SelectedIndex = (int)SystemInfos.Singleton.CompressionLevel;
         }
 
         /// <summary>
@@ -829,7 +831,7 @@ namespace PDFConvert
         /// <param name="isOpenFile">是否是打开文件</param>
         private void OpenFile(ItemInfomation itemInfo, bool isOpenFile)
         {
-            string path = itemInfo.SourceFilePath;
+            string path = itemInfo.FileConvertPath;
             if (isOpenFile)
             {
                 if (!File.Exists(path))
@@ -840,7 +842,7 @@ namespace PDFConvert
                 //打开文件
                 try
                 {
-                    System.Diagnostics.Process.Start(path);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(path) { UseShellExecute = true });
                 }
                 catch (Exception)
                 {
@@ -1073,6 +1075,7 @@ namespace PDFConvert
         /// <param name="e">事件参数</param>
         private void PdfSplitMode_Changed(object sender, SelectionChangedEventArgs e)
         {
+            SystemInfos.Singleton.IsPDFSplitByPage = PdfSplitMode.SelectedIndex == 1;
             PdfSplitMode_Changed();
         }
 
@@ -1379,6 +1382,10 @@ namespace PDFConvert
         /// <param name="e">事件参数</param>
         private void CompressModeSelected_Changed(object sender, SelectionChangedEventArgs e)
         {
+            if (sender == CompressMode && CompressMode.SelectedIndex >= 0)
+                SystemInfos.Singleton.CompressionMode = (CompressionModeEnum)CompressMode.SelectedIndex;
+            else if (sender == CompressStrength && CompressStrength.SelectedIndex >= 0)
+                SystemInfos.Singleton.CompressionLevel = (CompressionLevelEnum)CompressStrength.SelectedIndex;
             SetCompressQuality();
         }
 

@@ -188,6 +188,8 @@ namespace PDFConvert {
                 this.PdfSplitMode.SelectedIndex = 1;
             }
             NumEdit.Value = SystemInfos.Singleton.CompressionStrength;
+            this.CompressMode.SelectedIndex = (int)SystemInfos.Singleton.CompressionMode;
+            this.CompressStrength.SelectedIndex = (int)SystemInfos.Singleton.CompressionLevel;
         }
 
         /// <summary>
@@ -748,7 +750,7 @@ namespace PDFConvert {
 
         private void OpenFile(ItemInfomation itemInfo, bool isOpenFile)
         {
-            string sourceFilePath = itemInfo.SourceFilePath;
+            string sourceFilePath = itemInfo.FileConvertPath;
             if (isOpenFile)
             {
 
@@ -758,7 +760,7 @@ namespace PDFConvert {
                 }
                 try
                 {
-                    Process.Start(sourceFilePath);
+                    Process.Start(new ProcessStartInfo(sourceFilePath) { UseShellExecute = true });
                 }
                 catch (Exception)
                 {
@@ -936,6 +938,7 @@ namespace PDFConvert {
 
         private void PdfSplitMode_Changed(object sender, SelectionChangedEventArgs e)
         {
+            SystemInfos.Singleton.IsPDFSplitByPage = this.PdfSplitMode.SelectedIndex == 1;
             this.PdfSplitMode_Changed();
         }
 
@@ -1197,6 +1200,10 @@ namespace PDFConvert {
         /// <param name="e"></param>
         private void CompressModeSelected_Changed(object sender, SelectionChangedEventArgs e)
         {
+            if (sender == this.CompressMode && this.CompressMode.SelectedIndex >= 0)
+                SystemInfos.Singleton.CompressionMode = (CompressionModeEnum)this.CompressMode.SelectedIndex;
+            else if (sender == this.CompressStrength && this.CompressStrength.SelectedIndex >= 0)
+                SystemInfos.Singleton.CompressionLevel = (CompressionLevelEnum)this.CompressStrength.SelectedIndex;
             this.SetCompressQuality(null);
         }
 

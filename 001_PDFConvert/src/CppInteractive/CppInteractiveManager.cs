@@ -262,6 +262,8 @@ namespace PDFConvert.CppInteractive
         WM_WPFWND_GETVIPINFO = WM_USER + 3000,      //用户登录的情况
         WM_WPFWND_GETVIPTIP = WM_USER + 3001,       //VIP提示信息
         WM_WPFWND_POSTBURIEDCODE = WM_USER + 3002,  //发送埋点
+        WM_USER_INPUT_HAVE_ALL_ACCIMITY = WM_USER + 3003,     //主程序通知：拥有全部权限
+        WM_USER_INPUT_NOT_HAVE_ALL_ACCIMITY = WM_USER + 3004, //主程序通知：没有全部权限
     }
 
     /// <summary>
