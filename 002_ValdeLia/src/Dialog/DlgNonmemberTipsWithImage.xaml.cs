@@ -1,6 +1,4 @@
-using System.Windows;
 using System.Windows.Media;
-using ValdeLia.Enums;
 
 namespace ValdeLia.Dialog
 {
@@ -15,25 +13,14 @@ namespace ValdeLia.Dialog
     }
 
     /// <summary>
-    /// 非会员试用提示(试用与会员效果图)：继续试用或购买时返回 true，关闭时返回 false
+    /// 非会员试用提示(试用与会员效果图)
     /// </summary>
-    public partial class DlgNonmemberTipsWithImage : Window
+    public partial class DlgNonmemberTipsWithImage : DlgNonmemberTipsBase
     {
         public DlgNonmemberTipsWithImage(DlgNonmemberTipsWithImageViewModel viewModel)
         {
             InitializeComponent();
             DataContext = viewModel;
-        }
-
-        private void BtnContinue_Click(object sender, RoutedEventArgs e)
-        {
-            DialogResult = true;
-        }
-
-        private void BtnBuy_Click(object sender, RoutedEventArgs e)
-        {
-            Utility.SoftUtility.SoftUtility.ActionPublisher.OnUserAction(UserActionsEnum.购买VIP);
-            DialogResult = true;
         }
     }
 }
