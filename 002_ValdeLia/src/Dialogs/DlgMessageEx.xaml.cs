@@ -38,7 +38,7 @@ namespace ValdeLia.Dialogs
             btnCancel.Visibility = string.IsNullOrEmpty(cancelText) ? Visibility.Collapsed : Visibility.Visible;
             SuccessSign.Visibility = isSuccess ? Visibility.Visible : Visibility.Collapsed;
             WarningSign.Visibility = isWarning ? Visibility.Visible : Visibility.Collapsed;
-            CloseCover.Visibility = isShowClose ? Visibility.Collapsed : Visibility.Visible;
+            DialogTitlebox.IsShowClose = isShowClose;
         }
 
         private void BtnOK_Click(object sender, RoutedEventArgs e)
