@@ -130,6 +130,20 @@ namespace PDFConvert.Tests
         }
 
         [Fact]
+        public void ARemovedItemStopsWithoutWritingAFile()
+        {
+            var dir = TestFiles.NewFolder();
+            var source = TestFiles.MakePdf(dir, "a.pdf", 2, TestFiles.NoisyPicture(100, 100, SKEncodedImageFormat.Jpeg));
+            var converter = ConvertFactory.CreateConvert(ConvertFormat.Compress);
+            var item = new ItemInfomation { SourceFilePath = source, FileConvertPath = dir, Status = StatusType.Remove };
+            string error = "";
+
+            Assert.True(converter.Convert(item, ref error));
+            Assert.Equal(dir, item.FileConvertPath);
+            Assert.Single(Directory.GetFiles(dir));
+        }
+
+        [Fact]
         public void CompressAcceptsPdfFilesOnly()
         {
             var converter = ConvertFactory.CreateConvert(ConvertFormat.Compress);

@@ -39,14 +39,14 @@ namespace PDFConvert.Tests
         }
 
         [Fact]
-        public void GetAllImageAsyncRendersTheFirstPageToPng()
+        public async Task GetAllImageAsyncRendersTheFirstPageToPng()
         {
             var dir = TestFiles.NewFolder();
             var item = new ItemInfomation { SourceFilePath = TestFiles.MakePdf(dir, "two.pdf", 2), TotalPages = 2 };
             var stamp = new PdfStamp();
             stamp.InitPageList(item, true);
 
-            var picture = stamp.GetAllImageAsync(item, Path.Combine(dir, "preview"), PicFormat.PNG, 30, null, 1).Result;
+            var picture = await stamp.GetAllImageAsync(item, Path.Combine(dir, "preview"), PicFormat.PNG, 30, null, 1);
 
             Assert.Single(Directory.GetFiles(Path.Combine(dir, "preview")));
             using var bitmap = SKBitmap.Decode(picture);

@@ -161,9 +161,10 @@ namespace PDFConvert.Common.Converters
             {
                 using (var canvas = new SKCanvas(faded))
                 using (var paint = new SKPaint { Color = SKColors.White.WithAlpha((byte)(255 * Math.Clamp(Transparency, 0, 1))) })
+                using (var image = SKImage.FromBitmap(bitmap))
                 {
                     canvas.Clear(SKColors.Transparent);
-                    canvas.DrawBitmap(bitmap, 0, 0, paint);
+                    canvas.DrawImage(image, 0, 0, SKSamplingOptions.Default, paint);
                 }
                 using (var data = faded.Encode(SKEncodedImageFormat.Png, 100))
                 {
