@@ -56,15 +56,16 @@ namespace PDFConvert.Common
             var range = item.PageRangeSave;
             bool isAll = !isUseRange || string.IsNullOrWhiteSpace(range) || range == "全部"
                 || (isSplit && item.Pattern == ConvertPattern.SplitByPage);
-            List<int> pages;
+            var pages = Enumerable.Range(1, Math.Max(item.TotalPages, 0)).ToList();
             try
             {
-                pages = isAll ? Enumerable.Range(1, Math.Max(item.TotalPages, 0)).ToList()
-                    : FPageNum.GetPage(range).Where(x => item.TotalPages <= 0 || x <= item.TotalPages).ToList();
+                if (!isAll)
+                {
+                    pages = FPageNum.GetPage(range).Where(x => item.TotalPages <= 0 || x <= item.TotalPages).ToList();
+                }
             }
             catch (FormatException)
             {
-                pages = Enumerable.Range(1, Math.Max(item.TotalPages, 0)).ToList();
             }
             item.Pagelist = pages;
             if (item.TotalPages > 0)

@@ -18,7 +18,7 @@ namespace PDFConvert.Tests
             converter.IsNeedToAddStamp = false;
             var item = new ItemInfomation { SourceFilePath = source, FileConvertPath = output, Pattern = pattern, PageRangeSave = range };
             item.TotalPages = converter.GetPageCount(item);
-            converter.InitPageList(item, true, true);
+            converter.InitPageList(item, true);
             string error = "";
 
             Assert.True(converter.Convert(item, ref error), error);

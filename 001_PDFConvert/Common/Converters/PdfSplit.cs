@@ -16,6 +16,8 @@ namespace PDFConvert.Common.Converters
     {
         protected override void ConvertFile(ItemInfomation item)
         {
+            //按页分割时 PageRangeSave 是每份页数，页码列表取所有页
+            InitPageList(item, true, true);
             var parts = GetParts(item);
             using (var source = OpenDocument(item, PdfDocumentOpenMode.Import))
             {
