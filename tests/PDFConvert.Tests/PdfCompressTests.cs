@@ -74,15 +74,21 @@ namespace PDFConvert.Tests
         public void EncryptedPdfNeedsItsPassword()
         {
             var dir = TestFiles.NewFolder();
-            var source = TestFiles.MakePdf(dir, "locked.pdf", 3, password: "secret");
+            var source = TestFiles.MakePdf(dir, "locked.pdf", 3, userPassword: "secret", ownerPassword: "owner");
             var converter = ConvertFactory.CreateConvert(ConvertFormat.Compress);
-            var item = new ItemInfomation { SourceFilePath = source };
+            converter.IsNeedToAddStamp = false;
+            var item = new ItemInfomation { SourceFilePath = source, FileConvertPath = dir, Converter = converter };
 
             Assert.Equal(-1, converter.GetPageCount(item));
-            item.Password = "wrong";
-            Assert.Equal(-1, converter.GetPageCount(item));
             item.Password = "secret";
-            Assert.Equal(3, converter.GetPageCount(item));
+            Assert.Equal(-1, converter.GetPageCount(item));
+            item.Password = "owner";
+            item.TotalPages = converter.GetPageCount(item);
+            Assert.Equal(3, item.TotalPages);
+            converter.InitPageList(item, true);
+            string error = "";
+            Assert.True(converter.Convert(item, ref error), error);
+            Assert.Equal(3, TestFiles.PageCount(item.FileConvertPath));
         }
 
         [Fact]

@@ -29,7 +29,7 @@ namespace PDFConvert.Tests
         }
 
         /// <summary>A PDF of the given pages; with a picture, it fills the top half of every page.</summary>
-        public static string MakePdf(string dir, string name, int pages, byte[] picture = null, string password = null)
+        public static string MakePdf(string dir, string name, int pages, byte[] picture = null, string userPassword = null, string ownerPassword = null)
         {
             var path = Path.Combine(dir, name);
             using var document = new PdfDocument();
@@ -43,10 +43,10 @@ namespace PDFConvert.Tests
                     graphics.DrawImage(image, 0, 0, page.Width.Point, page.Height.Point / 2);
                 }
             }
-            if (password != null)
+            if (userPassword != null)
             {
-                document.SecuritySettings.UserPassword = password;
-                document.SecuritySettings.OwnerPassword = password;
+                document.SecuritySettings.UserPassword = userPassword;
+                document.SecuritySettings.OwnerPassword = ownerPassword;
             }
             document.Save(path);
             return path;

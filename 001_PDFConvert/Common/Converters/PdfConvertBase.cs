@@ -21,7 +21,8 @@ namespace PDFConvert.Common.Converters
             bool isPasswordAsked = false;
             try
             {
-                using (var document = PdfReader.Open(item.SourceFilePath, item.Password, PdfDocumentOpenMode.Import, args =>
+                // Modify, as the converters that rewrite the file open it: only the owner password passes.
+                using (var document = PdfReader.Open(item.SourceFilePath, item.Password, PdfDocumentOpenMode.Modify, args =>
                 {
                     isPasswordAsked = true;
                     args.Abort = true;
