@@ -852,6 +852,10 @@ namespace PDFConvert
             else
             {
                 //定位文件
+                if (!File.Exists(path) && !Directory.Exists(path))
+                {
+                    path = itemInfo.SourceFilePath;
+                }
                 if (File.Exists(path) || Directory.Exists(path))
                 {
                     GeneralUtility.OpenFolderAndSelectFile(path);

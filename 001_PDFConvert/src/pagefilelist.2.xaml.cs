@@ -769,6 +769,10 @@ namespace PDFConvert {
             }
             else
             {
+                if (!File.Exists(sourceFilePath) && !Directory.Exists(sourceFilePath))
+                {
+                    sourceFilePath = itemInfo.SourceFilePath;
+                }
                 if (File.Exists(sourceFilePath) || Directory.Exists(sourceFilePath))
                 {
                     GeneralUtility.OpenFolderAndSelectFile(sourceFilePath);

@@ -3,6 +3,7 @@ using PDFConvert.Common.Enums;
 using PDFConvert.CppInteractive;
 using PDFConvert.Model;
 using ValdeLia.Model;
+using ValdeLia.Utility.General;
 using Xunit;
 
 namespace PDFConvert.Tests
@@ -13,7 +14,7 @@ namespace PDFConvert.Tests
         public void UsageEventJsonHoldsTheButtonAndTheDerivedFields()
         {
             var model = new DataCollectionModel(DataCollectionLogTypeEnum.action, DataCollectionLogContentTypeEnum.click);
-            model.log_content.ext_data = new DataCollectionExtDataWithConvertModel { Function_module = "PDF压缩" };
+            model.log_content.ext_data = new DataCollectionExtDataWithConvertModel { Function_module = GeneralUtility.GetDescriptionByEnum(ConvertFormat.Compress) };
             model.log_content.button = "开始转换";
 
             var json = JObject.Parse(model.GetJSON());

@@ -19,23 +19,35 @@ namespace PDFConvert.Tests
             return count;
         }
 
-        [Fact]
-        public void TextStampMarksItsCornerOnly()
+        private static SKBitmap StampedPage(WatermarkSettingsLocation location, float angle)
         {
             var dir = TestFiles.NewFolder();
             var item = new ItemInfomation { SourceFilePath = TestFiles.MakePdf(dir, "blank.pdf", 2), FileConvertPath = dir, TotalPages = 2 };
             var stamp = (PdfStamp)ConvertFactory.CreateConvert(ConvertFormat.Stamp);
             stamp.TextStampValue = "STAMP";
-            stamp.Location = WatermarkSettingsLocation.TopLeft;
+            stamp.Location = location;
+            stamp.RotateAngle = angle;
             stamp.IsNeedToAddStamp = false;
             string error = "";
 
             Assert.True(stamp.Convert(item, ref error), error);
 
             Assert.EndsWith(".pdf", item.FileConvertPath);
-            using var page = TestFiles.Render(item.FileConvertPath, 1);
-            Assert.True(InkIn(page, 0, 0, 0.4, 0.2) > 50);
-            Assert.Equal(0, InkIn(page, 0.5, 0.5, 1, 1));
+            return TestFiles.Render(item.FileConvertPath, 1);
+        }
+
+        /// <summary>The stamp marks its corner, leaves the opposite quarter clean, and none of it falls off the page.</summary>
+        [Theory]
+        [InlineData(WatermarkSettingsLocation.TopLeft, 0, 0.5, 0.5)]
+        [InlineData(WatermarkSettingsLocation.BottomRight, 45, 0, 0)]
+        public void TextStampMarksItsCornerOnlyAndWholly(WatermarkSettingsLocation location, float angle, double cleanLeft, double cleanTop)
+        {
+            using var page = StampedPage(location, angle);
+            using var centered = StampedPage(WatermarkSettingsLocation.Center, angle);
+
+            Assert.Equal(0, InkIn(page, cleanLeft, cleanTop, cleanLeft + 0.5, cleanTop + 0.5));
+            int whole = InkIn(centered, 0, 0, 1, 1);
+            Assert.InRange(InkIn(page, 0, 0, 1, 1), whole * 0.95, whole * 1.05);
         }
 
         [Fact]

@@ -196,16 +196,18 @@ namespace PDFConvert.Common.Converters
         }
 
         /// <summary>
-        /// 水印宽为页宽的 40% 乘以缩放，放在 Location 所指的九宫格位置
+        /// 水印宽为页宽的 40% 乘以缩放，旋转后的外接框放在 Location 所指的九宫格位置
         /// </summary>
         private void DrawStamp(PdfPage page, XImage image)
         {
             double pageWidth = page.Width.Point, pageHeight = page.Height.Point;
             double width = pageWidth * 0.4 * Zoom;
             double height = width * image.PixelHeight / image.PixelWidth;
+            double cos = Math.Abs(Math.Cos(RotateAngle * Math.PI / 180)), sin = Math.Abs(Math.Sin(RotateAngle * Math.PI / 180));
+            double boxWidth = width * cos + height * sin, boxHeight = width * sin + height * cos;
             int column = (int)Location % 3, row = (int)Location / 3;
-            double x = column == 0 ? width / 2 : column == 1 ? pageWidth / 2 : pageWidth - width / 2;
-            double y = row == 0 ? height / 2 : row == 1 ? pageHeight / 2 : pageHeight - height / 2;
+            double x = column == 0 ? boxWidth / 2 : column == 1 ? pageWidth / 2 : pageWidth - boxWidth / 2;
+            double y = row == 0 ? boxHeight / 2 : row == 1 ? pageHeight / 2 : pageHeight - boxHeight / 2;
             using (var graphics = XGraphics.FromPdfPage(page, XGraphicsPdfPageOptions.Append))
             {
                 graphics.TranslateTransform(x, y);

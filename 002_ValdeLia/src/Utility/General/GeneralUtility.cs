@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 
 namespace ValdeLia.Utility.General
@@ -24,14 +25,15 @@ namespace ValdeLia.Utility.General
         }
 
         /// <summary>
-        /// 枚举值的 [Description] 文字，没有时为其名称
+        /// 枚举值的 [Description] 文字(同值的别名中有此特性的那一个)，没有时为其名称
         /// </summary>
         public static string GetDescriptionByEnum(Enum value)
         {
-            var name = value.ToString();
-            var field = value.GetType().GetField(name);
-            var attribute = field?.GetCustomAttribute<DescriptionAttribute>();
-            return attribute?.Description ?? name;
+            var attribute = value.GetType().GetFields(BindingFlags.Public | BindingFlags.Static)
+                .Where(field => value.Equals(field.GetValue(null)))
+                .Select(field => field.GetCustomAttribute<DescriptionAttribute>())
+                .FirstOrDefault(description => description != null);
+            return attribute?.Description ?? value.ToString();
         }
     }
 }
