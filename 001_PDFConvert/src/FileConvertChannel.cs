@@ -165,25 +165,26 @@ namespace PDFConvert
                         itemInfo.FileConvertPath = outPutDir;
                     }
 
-                    itemList.Add(itemInfo);
-                    processFileFormat.Add(itemInfo);
+                    lock (m_LockObject)
+                    {
+                        itemList.Add(itemInfo);
+                        processFileFormat.Add(itemInfo);
+                    }
                     // Each queued item converts on its own task; itemInfo is declared inside the
                     // loop, so every task captures its own item.
                     var task = Task.Factory.StartNew(() =>
                     {
                         var error = "";
-                        // A false return logs the error and marks a failure; a Cancel status adds
-                        // the same item again, so one item can be counted twice in
-                        // m_ConvertFailList.
+                        // A false return logs the error and marks a failure; otherwise a Cancel
+                        // status marks it, so each item is counted once in m_ConvertFailList.
                         if (itemInfo.Converter.Convert(itemInfo, ref error) == false)
                         {
                             LogHelper.WriteLog(error);
-                            m_ConvertFailList.Add(itemInfo);
+                            lock (m_LockObject) { m_ConvertFailList.Add(itemInfo); }
                         }
-
-                        if (itemInfo.Status == StatusType.Cancel)
+                        else if (itemInfo.Status == StatusType.Cancel)
                         {
-                            m_ConvertFailList.Add(itemInfo);
+                            lock (m_LockObject) { m_ConvertFailList.Add(itemInfo); }
                         }
                         else if(itemInfo.Status != StatusType.Failure && itemInfo.Status != StatusType.TipFailure)
                         {
@@ -197,18 +198,24 @@ namespace PDFConvert
                             itemList.Remove(itemInfo);
                         }
 
+                        ItemInfomation[] batch = null;
                         lock (m_LockObject)
                         {
                             // Only the last worker to finish sees both the queue and itemList
                             // empty, so the end-of-batch report fires once per batch;
                             // processFileFormat is cleared under the same lock so the next batch
-                            // starts counting from zero.
+                            // starts counting from zero. The report shows dialogs, so it runs
+                            // after the lock is released.
                             if (m_ConvertFileQueue.Count <= 0 && itemList.Count <= 0)
                             {
                                 FilePath = itemInfo.FileConvertPath;
-                                OnEndConvert(false, processFileFormat.ToArray());
+                                batch = processFileFormat.ToArray();
                                 processFileFormat.Clear();
                             }
+                        }
+                        if (batch != null)
+                        {
+                            OnEndConvert(false, batch);
                         }
 
                         lock (TaskListLockObj)
@@ -308,17 +315,20 @@ namespace PDFConvert
                 }
 
                 // Contains uses the item's equality, so adding the same item twice while it waits
-                // queues it once; the queue is read here without m_LockObject while Run removes
+                // queues it once; the queue is read and changed under m_LockObject, as Run removes
                 // from it under the lock.
-                if (!m_ConvertFileQueue.Contains(itemInfo))
+                lock (m_LockObject)
                 {
-                    m_ConvertFileQueue.Add(itemInfo);
-                    //单个文件转换处理
-                    IsRunForOne = true;
+                    if (!m_ConvertFileQueue.Contains(itemInfo))
+                    {
+                        m_ConvertFileQueue.Add(itemInfo);
+                        //单个文件转换处理
+                        IsRunForOne = true;
 
-                    IsFinished = false;
-                    SystemInfos.Singleton.IsFinished = IsFinished;
-                    StartConverted?.Invoke(this, EventArgs.Empty);
+                        IsFinished = false;
+                        SystemInfos.Singleton.IsFinished = IsFinished;
+                        StartConverted?.Invoke(this, EventArgs.Empty);
+                    }
                 }
             }
         }
@@ -661,9 +671,9 @@ namespace PDFConvert
 
             try//查看该目录是否有写入权限
             {
-                // Writing and deleting a probe file proves write access; an existing test.txt in
-                // that folder is overwritten and then deleted.
-                var filePath = path + "\\test.txt";
+                // Writing and deleting a probe file under a new random name proves write access
+                // without touching a file already in that folder.
+                var filePath = path + "\\" + Path.GetRandomFileName();
                 File.WriteAllText(filePath, "test");
                 File.Delete(filePath);
             }

@@ -57,7 +57,7 @@ namespace PDFConvert
             Assembly casm = System.Reflection.Assembly.Load("PDFConvert");
             foreach (var res in casm.GetManifestResourceNames())
             {
-                ResourceReader rr = new ResourceReader(casm.GetManifestResourceStream(res));
+                using ResourceReader rr = new ResourceReader(casm.GetManifestResourceStream(res));
                 var idicator = rr.GetEnumerator();
                 while (idicator.MoveNext())
                 {

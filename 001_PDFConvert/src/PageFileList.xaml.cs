@@ -145,7 +145,7 @@ namespace PDFConvert
                     m_ConvertList.Clear();
                     m_FileNameList.Clear();
                 }
-                else if (!lstTemp.Any(x => x.SourceFilePath == m_ConvertList[i].SourceFilePath || x.Status == StatusType.Canceled))
+                else if (!lstTemp.Any(x => x.SourceFilePath == m_ConvertList[i].SourceFilePath && x.Status != StatusType.Canceled))
                 {
                     m_FileNameList.Remove(m_ConvertList[i].SourceFilePath);
                     m_ConvertList.RemoveAt(i);
@@ -564,9 +564,8 @@ namespace PDFConvert
             // 添加结果提示
             if (errorCount > 0 || duplicationCount > 0)
             {
-                // This is always true because errorCount never exceeds the input count, so the two
-                // single-file messages below are never reached.
-                if ((filePaths.Length - errorCount) >= 0)
+                // Several files get the count; a single file gets its own message below.
+                if (filePaths.Length > 1)
                 {
                     FileConvertChannel.ShowMessage(string.Format("已经为您过滤{0}个无法识别或已存在的文件", errorCount + duplicationCount), false);
                 }
@@ -661,7 +660,7 @@ namespace PDFConvert
                 });
 
                 //同步到主界面
-                if (m_ConvertList.Contains(item))
+                if (this.Dispatcher.Invoke(() => m_ConvertList.Contains(item)))
                 {
                     lock (SystemInfos.Singleton.CurrentConverterListLock)
                     {

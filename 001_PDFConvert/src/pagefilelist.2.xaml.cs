@@ -125,10 +125,9 @@ namespace PDFConvert {
                     this.m_FileNameList.Clear();
                 }
                 else {
-                    // A row stays if its path is still in the shared list, or if any shared entry
-                    // is marked Removed; only when neither holds is the row dropped from both
-                    // lists.
-                    if (!list.Any(x => x.SourceFilePath == this.m_ConvertList[i].SourceFilePath || x.Status == StatusType.Removed))
+                    // A row stays only if its path is still in the shared list and that entry is
+                    // not marked Removed; otherwise the row is dropped from both lists.
+                    if (!list.Any(x => x.SourceFilePath == this.m_ConvertList[i].SourceFilePath && x.Status != StatusType.Removed))
                     {
                         this.m_FileNameList.Remove(this.m_ConvertList[i].SourceFilePath);
                         this.m_ConvertList.RemoveAt(i);
@@ -521,9 +520,9 @@ namespace PDFConvert {
 
             if (unSupportCount > 0 || repeatCount > 0)
             {
-                // This test is always true, because unSupportCount never exceeds the number of
-                // paths, so the combined filtered-count message is always the one shown.
-                if (filePaths.Length - unSupportCount >= 0)
+                // Several files get the combined filtered count; a single file gets its own
+                // message below.
+                if (filePaths.Length > 1)
                 {
                     FileConvertChannel.ShowMessage(string.Format("已经为您过滤{0}个无法识别或已存在的文件", (unSupportCount + repeatCount)), false);
                 }
@@ -608,7 +607,7 @@ namespace PDFConvert {
                 }));
                 // Only items still in the page list after the checks above are recorded in the
                 // shared list, and by path so that each file appears once.
-                if (this.m_ConvertList.Contains(item))
+                if (this.Dispatcher.Invoke(() => this.m_ConvertList.Contains(item)))
                 {
                     lock (SystemInfos.Singleton.CurrentConverterListLock)
                     {

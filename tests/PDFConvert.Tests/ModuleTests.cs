@@ -24,6 +24,19 @@ namespace PDFConvert.Tests
             Assert.Equal("0", (string)json["log_content"]["ext_data"]["Tick_option"]["Merge_images_to_pdf"]);
         }
 
+        [Fact]
+        public void OutputFolderCheckLeavesAFileOfTheFolderAlone()
+        {
+            var dir = TestFiles.NewFolder();
+            // The module joins a folder and a file name with a backslash.
+            var userFile = dir + "\\test.txt";
+            File.WriteAllText(userFile, "mine");
+            string err = "";
+
+            Assert.True(FileConvertChannel.IsDirHaveRight(dir, ref err));
+            Assert.Equal("mine", File.ReadAllText(userFile));
+        }
+
         [Theory]
         [InlineData(5, 3, ConvertFormat.TXT)]
         [InlineData(6, 5, ConvertFormat.DOCX)]

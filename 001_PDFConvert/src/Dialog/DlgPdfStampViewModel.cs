@@ -226,7 +226,7 @@ namespace PDFConvert.Dialog
 				{
 					//获取图片生成目录
 					string image = Path.Combine(PreviewImageDir, Path.GetRandomFileName());
-					string copypdf = Path.Combine(PreviewImageDir, Path.GetFileNameWithoutExtension(newItemInfo.SourceFilePath) + "_copy.pdf");
+					string copypdf = Path.Combine(PreviewImageDir, Path.GetFileName(image) + "_copy.pdf");
 					//预览目录不存在就创建
 					if (!Directory.Exists(PreviewImageDir))
 					{

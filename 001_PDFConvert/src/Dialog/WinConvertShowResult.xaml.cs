@@ -75,9 +75,9 @@ namespace PDFConvert.Dialog
             StringBuilder sb = new StringBuilder();
             foreach (PDFConvert.Common.Models.ItemInfomation item in itemList)
             {
-                // Separator goes before every entry but the first, so the text never starts with
-                // blank lines.
-                if (sb.Length > 0)
+                // Separator goes before every reported entry but the first, so the text never
+                // starts or ends with blank lines.
+                if (sb.Length > 0 && item.Error != null)
                 {
                     sb.Append("\r\n\r\n");
                 }
