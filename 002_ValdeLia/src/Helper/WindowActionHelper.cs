@@ -9,8 +9,8 @@ namespace ValdeLia.Helper
 {
     /// <summary>
     /// Mixes WPF windows and Windows Forms forms. WPF positions are in device-independent units,
-    /// while Forms.Screen bounds and Form.Left/Top are in physical pixels, so each method converts
-    /// using the window's display scale.
+    /// while Forms.Screen bounds and Form.Left/Top are in physical pixels, so each method that mixes
+    /// the two converts using the window's display scale.
     /// </summary>
     public class WindowActionHelper
     {
@@ -56,14 +56,13 @@ namespace ValdeLia.Helper
             double dpiY = dpi / 96.00;
             if (subWindow.WindowState == Forms.FormWindowState.Maximized)
             {
-                subWindow.Left = (int)(screen.Bounds.Left / dpiX);
-                subWindow.Top = (int)(screen.Bounds.Top / dpiY);
+                subWindow.Left = screen.Bounds.Left;
+                subWindow.Top = screen.Bounds.Top;
                 return;
             }
-            // Dividing the screen by the scale while subtracting Form.Width unscaled mixes the two
-            // unit systems. The casts truncate toward zero.
-            subWindow.Left = (int)((screen.Bounds.Left / dpiX) + (((screen.Bounds.Width / dpiX) - subWindow.Width) / 2));
-            subWindow.Top = (int)((screen.Bounds.Top / dpiY) + (((screen.Bounds.Height / dpiY) - subWindow.Height) / 2));
+            // The screen and the form are both in pixels, so no scale is applied.
+            subWindow.Left = screen.Bounds.Left + ((screen.Bounds.Width - subWindow.Width) / 2);
+            subWindow.Top = screen.Bounds.Top + ((screen.Bounds.Height - subWindow.Height) / 2);
         }
 
         /// <summary>
@@ -80,9 +79,8 @@ namespace ValdeLia.Helper
             {
                 subWindow.Left = screen.Bounds.Left / dpiX;
                 subWindow.Top = screen.Bounds.Top / dpiY;
+                return;
             }
-            // Without a return after the maximized branch above, this block and the code below
-            // still run and overwrite the corner position.
             if (parentWindow.WindowState == WindowState.Maximized)
             {
                 subWindow.Left = (screen.Bounds.Left / dpiX) + (((screen.Bounds.Width / dpiX) - subWindow.ActualWidth) / 2);
@@ -120,18 +118,19 @@ namespace ValdeLia.Helper
             {
                 subWindow.Left = screen.Bounds.Left;
                 subWindow.Top = screen.Bounds.Top;
+                return;
             }
             if (parentWindow.WindowState == WindowState.Maximized)
             {
-                subWindow.Left = (int)(screen.Bounds.Left + ((screen.Bounds.Width - subWindow.Width * dpiX) / 2));
-                subWindow.Top = (int)(screen.Bounds.Top + ((screen.Bounds.Height - subWindow.Height * dpiY) / 2));
+                subWindow.Left = screen.Bounds.Left + ((screen.Bounds.Width - subWindow.Width) / 2);
+                subWindow.Top = screen.Bounds.Top + ((screen.Bounds.Height - subWindow.Height) / 2);
                 return;
             }
             var center = GetWpfLocation(parentWindow, new Point(0, 0));
-            // Converts the WPF centre point back to physical pixels for the form by multiplying by
-            // the scale.
-            subWindow.Left = (int)((center.X + ((parentWindow.ActualWidth - subWindow.Width) / 2)) * dpiX);
-            subWindow.Top = (int)((center.Y + ((parentWindow.ActualHeight - subWindow.Height) / 2)) * dpiY);
+            // The form's pixel size is divided by the scale to centre in WPF units, and the result
+            // is converted back to physical pixels for the form by multiplying by the scale.
+            subWindow.Left = (int)((center.X + ((parentWindow.ActualWidth - subWindow.Width / dpiX) / 2)) * dpiX);
+            subWindow.Top = (int)((center.Y + ((parentWindow.ActualHeight - subWindow.Height / dpiY) / 2)) * dpiY);
             CheckOutLocation(subWindow, screen, dpiX);
         }
 
@@ -151,17 +150,17 @@ namespace ValdeLia.Helper
             {
                 subWindow.Left = screen.Bounds.Left;
                 subWindow.Top = screen.Bounds.Top;
+                return;
             }
             if (parentWindow.WindowState == Forms.FormWindowState.Maximized)
             {
-                subWindow.Left = (int)(screen.Bounds.Left + ((screen.Bounds.Width - subWindow.Width * dpiX) / 2));
-                subWindow.Top = (int)(screen.Bounds.Top + ((screen.Bounds.Height - subWindow.Height * dpiY) / 2));
+                subWindow.Left = screen.Bounds.Left + ((screen.Bounds.Width - subWindow.Width) / 2);
+                subWindow.Top = screen.Bounds.Top + ((screen.Bounds.Height - subWindow.Height) / 2);
                 return;
             }
-            // Form.Left and Form.Width here are already in pixels, yet the half-difference is
-            // multiplied by the scale again.
-            subWindow.Left = (int)(parentWindow.Left + ((parentWindow.Width - subWindow.Width) / 2 * dpiX));
-            subWindow.Top = (int)(parentWindow.Top + ((parentWindow.Height - subWindow.Height) / 2 * dpiY));
+            // Form.Left and Form.Width here are already in pixels, so no scale is applied.
+            subWindow.Left = parentWindow.Left + ((parentWindow.Width - subWindow.Width) / 2);
+            subWindow.Top = parentWindow.Top + ((parentWindow.Height - subWindow.Height) / 2);
             CheckOutLocation(subWindow, screen, dpiX);
         }
 
@@ -182,8 +181,8 @@ namespace ValdeLia.Helper
         public static void CheckOutLocation(Window subWindow, Forms.Screen screen, double scale)
         {
             // Overflow is tested against Bounds but corrected to WorkingArea with a 10-unit
-            // margin. The right-edge check runs only when Left is not negative.
-            if (subWindow.Left < 0)
+            // margin. The right-edge check runs only when Left is not past the left edge.
+            if (subWindow.Left < screen.Bounds.Left / scale)
             {
                 subWindow.Left = (screen.WorkingArea.Left / scale) + 10;
             }
@@ -191,7 +190,7 @@ namespace ValdeLia.Helper
             {
                 subWindow.Left = (screen.WorkingArea.Right / scale) - subWindow.ActualWidth - 10;
             }
-            if (subWindow.Top < 0)
+            if (subWindow.Top < screen.Bounds.Top / scale)
             {
                 subWindow.Top = (screen.WorkingArea.Top / scale) + 10;
                 // Once the top edge is corrected, the bottom edge is not checked again.
@@ -206,22 +205,23 @@ namespace ValdeLia.Helper
 
         public static void CheckOutLocation(Forms.Form subWindow, Forms.Screen screen, double scale)
         {
-            if (subWindow.Left < 0)
+            // The form and the screen are both in pixels, so no scale is applied.
+            if (subWindow.Left < screen.Bounds.Left)
             {
                 subWindow.Left = screen.WorkingArea.Left + 10;
             }
-            else if (subWindow.Left / scale + subWindow.Width > screen.Bounds.Right)
+            else if (subWindow.Left + subWindow.Width > screen.Bounds.Right)
             {
-                subWindow.Left = screen.WorkingArea.Right - (int)(subWindow.Width * scale) - 10;
+                subWindow.Left = screen.WorkingArea.Right - subWindow.Width - 10;
             }
-            if (subWindow.Top < 0)
+            if (subWindow.Top < screen.Bounds.Top)
             {
                 subWindow.Top = screen.WorkingArea.Top + 10;
                 return;
             }
-            if (subWindow.Top / scale + subWindow.Height > screen.Bounds.Bottom)
+            if (subWindow.Top + subWindow.Height > screen.Bounds.Bottom)
             {
-                subWindow.Top = screen.WorkingArea.Bottom - (int)(subWindow.Height * scale) - 10;
+                subWindow.Top = screen.WorkingArea.Bottom - subWindow.Height - 10;
             }
         }
 

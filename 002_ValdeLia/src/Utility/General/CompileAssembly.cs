@@ -92,6 +92,7 @@ namespace ValdeLia.Utility.General
             }
             else
             {
+                File.Delete(assemblyPath);
                 StringBuilder arrErr = new StringBuilder(result.Diagnostics.Length * 1024 );
                 foreach (Diagnostic t in result.Diagnostics)
                 {
