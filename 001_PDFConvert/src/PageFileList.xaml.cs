@@ -1,371 +1,348 @@
-using Microsoft.Win32;
-using Microsoft.WindowsAPICodePack.Dialogs;
-using PDFConvert.Common;
-using PDFConvert.Common.Converters;
-using PDFConvert.Common.Enums;
-using PDFConvert.Common.Models;
-using PDFConvert.CppInteractive;
-using PDFConvert.Dialog;
-using ValdeLia.Model;
-using ValdeLia.UserControls;
-using ValdeLia.Utility.General;
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Collections.Specialized;
-using System.IO;
-using System.Linq;
-using System.Text.RegularExpressions;
-using System.Threading.Tasks;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using ValdeLia.Utility.SoftUtility;
+namespace PDFConvert {
+    using System;
+    using System.Collections.Generic;
+    using System.Collections.ObjectModel;
+    using System.Collections.Specialized;
+    using System.Diagnostics;
+    using System.IO;
+    using System.Linq;
+    using System.Runtime.InteropServices.ComTypes;
+    using System.Text.RegularExpressions;
+    using System.Threading.Tasks;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Documents;
+    using System.Windows.Input;
+    using System.Windows.Media;
+    using Microsoft.Win32;
+    using Microsoft.WindowsAPICodePack.Dialogs;
+    using PDFConvert.CppInteractive;
+    using PDFConvert.Common;
+    using PDFConvert.Common.Converters;
+    using PDFConvert.Common.Enums;
+    using PDFConvert.Common.Models;
+    using PDFConvert.Dialog;
+    using ValdeLia.Utility.General;
+    using ValdeLia.Utility.SoftUtility;
+    using ValdeLia.UserControls;
 
-namespace PDFConvert
-{
-    /// <summary>
-    /// PageFileList.xaml 的交互逻辑,文件选择功能窗口
-    /// </summary>
-    public partial class FormatFactoryPageFileList : Page
+    public partial class PageFileList : Page
     {
         /// <summary>
-        /// 转换类型
+        /// Output format this page was built for; it picks the converter and decides which
+        /// per-format branches in loading, starting and compression apply.
         /// </summary>
         private ConvertFormat m_ConvertFormat;
-
+        private AbstractConvert m_Convert;
         /// <summary>
-        /// 文件信息列表
+        /// Bound to the grid, so it must only be changed on the UI thread; m_FileNameList mirrors
+        /// its source paths for duplicate checks and both lists must be kept in step on every add
+        /// and remove.
         /// </summary>
         private ObservableCollection<ItemInfomation> m_ConvertList = new ObservableCollection<ItemInfomation>();
-
-        /// <summary>
-        /// 文件转换处理类
-        /// </summary>
-        private AbstractConvert m_Convert;
-
         private object m_LockObject = new object();
-
-        /// <summary>
-        /// 文件名集合
-        /// </summary>
         private List<string> m_FileNameList = new List<string>();
-
         private Queue<ItemInfomation> m_Queue = new Queue<ItemInfomation>();
-
         /// <summary>
-        /// 初始化
+        /// The converter comes from ConvertFactory for the given format and is shared by every item
+        /// added on this page.
         /// </summary>
-        /// <param name="format">转换格式</param>
-        public FormatFactoryPageFileList(ConvertFormat format)
+        public PageFileList(ConvertFormat format)
         {
             InitializeComponent();
-
-            m_ConvertFormat = format;
-            m_Convert = ConvertFactory.CreateConvert(format);
-
-            // 绑定数据源
-            dataFileList.ItemsSource = m_ConvertList;
-
-            //注册事件
-            this.Unloaded += new RoutedEventHandler(PageFileList_Unloaded);
-            // StartConverted is subscribed here and never removed in the shown code, unlike
-            // EndConverted.
-            FileConvertChannel.Singleton.StartConverted += new EventHandler<EventArgs>(Singleton_StartConverted);
-            // Each add, remove or move renumbers the rows, so FileIndex always runs 1..Count in
-            // list order.
-            m_ConvertList.CollectionChanged += new NotifyCollectionChangedEventHandler(ConvertList_CollectionChanged);
-            this.Loaded += new RoutedEventHandler(PageFileList_Loaded);
+            this.m_ConvertFormat = format;
+            this.m_Convert = ConvertFactory.CreateConvert(format);
+            this.dataFileList.ItemsSource = m_ConvertList;
+            this.Unloaded += PageFileList_Unloaded;
+            // Subscribed here and never removed in the shown code, so each page instance keeps
+            // receiving StartConverted for as long as the channel holds it.
+            FileConvertChannel.Singleton.StartConverted += Singleton_StartConverted;
+            this.m_ConvertList.CollectionChanged += ConvertList_CollectionChanged;
+            this.Loaded += PageLoaded;
         }
 
-        /// <summary>
-        /// 清空文件列表
-        /// </summary>
         public void ClearFileList()
         {
-            m_ConvertList.Clear();
-            m_FileNameList.Clear();
+            this.m_ConvertList.Clear();
+            this.m_FileNameList.Clear();
         }
 
         public int GetListCount()
         {
-            return m_ConvertList.Count;
+            return this.m_ConvertList.Count;
         }
 
-        private void PageFileList_Loaded(object sender, RoutedEventArgs e)
+        private void PageLoaded(object sender, RoutedEventArgs e)
         {
-            //更新配置
             if (SystemInfos.Singleton.IsOutNewDocument)
             {
-                OutNewDocument.IsChecked = true;
+                this.OutNewDocument.IsChecked = true;
             }
             else
             {
-                OutOldDocument.IsChecked = true;
+                this.OutOldDocument.IsChecked = true;
             }
 
             if (SystemInfos.Singleton.IsDocConvertOfSpeed)
             {
-                SpeedMode.IsChecked = true;
+                this.SpeedMode.IsChecked = true;
             }
             else
             {
-                CompatibilityMode.IsChecked = true;
+                this.CompatibilityMode.IsChecked = true;
             }
 
             if (SystemInfos.Singleton.IsAutomaticallyPaginate)
             {
-                AutomaticallyPaginate.IsChecked = true;
+                this.AutomaticallyPaginate.IsChecked = true;
             }
             else
             {
-                PaginationByWorkbook.IsChecked = true;
+                this.PaginationByWorkbook.IsChecked = true;
             }
 
-            SettingPanel.IsEnabled = true;
-            // Subscribed on every Load and removed on Unload, so the handler is attached once per
-            // visit.
-            FileConvertChannel.Singleton.EndConverted += new EventHandler<EventArgs>(Singleton_EndConverted);
+            this.SettingPanel.IsEnabled = true;
 
-            //获取主程序存储的文件
-            List<ItemInfomation> lstTemp;
+            // Subscribed on Loaded and removed on Unloaded, so a page that is navigated away and
+            // back holds one subscription at a time.
+            FileConvertChannel.Singleton.EndConverted += Singleton_EndConverted;
+
+            // The shared list is copied under its lock so the loops below do not walk it while
+            // background page loads add to it.
+            List<ItemInfomation> list;
             lock (SystemInfos.Singleton.CurrentConverterListLock)
             {
-                lstTemp = SystemInfos.Singleton.CurrentConverterFileList.Select(x => x).ToList();
+                //获取上一次转换的任务构建到bindtasklist里面
+                list = SystemInfos.Singleton.CurrentConverterFileList.Select(x => x).ToList();
             }
 
-            //已经取消的从列表删除
-            for (int i = m_ConvertList.Count - 1; i >= 0; i--)
+            //移除界面上已经转换成功的文件
+            for (int i = this.m_ConvertList.Count - 1; i >= 0; i--)
             {
-                // The copy is taken under the shared lock so the loop below works on a snapshot
-                // that other threads cannot change mid-iteration.
-                if (lstTemp == null || lstTemp.Count == 0)
+                if (list == null || list.Count == 0)
                 {
-                    m_ConvertList.Clear();
-                    m_FileNameList.Clear();
+                    this.m_ConvertList.Clear();
+                    this.m_FileNameList.Clear();
                 }
-                else if (!lstTemp.Any(x => x.SourceFilePath == m_ConvertList[i].SourceFilePath && x.Status != StatusType.Canceled))
-                {
-                    m_FileNameList.Remove(m_ConvertList[i].SourceFilePath);
-                    m_ConvertList.RemoveAt(i);
+                else {
+                    // A row stays only if its path is still in the shared list and that entry is
+                    // not marked Removed; otherwise the row is dropped from both lists.
+                    if (!list.Any(x => x.SourceFilePath == this.m_ConvertList[i].SourceFilePath && x.Status != StatusType.Removed))
+                    {
+                        this.m_FileNameList.Remove(this.m_ConvertList[i].SourceFilePath);
+                        this.m_ConvertList.RemoveAt(i);
+                    }
                 }
+                
             }
 
-            //刚进入页面时添加
-            foreach (ItemInfomation item in lstTemp)
+            // Re-adds shared entries that match this format's extensions, resetting each one to a
+            // fresh Ready state with the whole page range, since it may carry state from an
+            // earlier run.
+            foreach (var item in list)
             {
-                // 获取文件的文件路径
-                string strFilePath = item.SourceFilePath;
-                // 获取文件的扩展名
-                string extension = Path.GetExtension(strFilePath);
-                // 获取文件名
-                string name = Path.GetFileName(strFilePath);
-
-                // Items whose extension this converter does not accept are skipped, so one shared
-                // list can feed pages for different formats.
-                if (m_Convert.ChekFileExt(extension, m_ConvertFormat))
+                var filepath = item.SourceFilePath;
+                var extName = Path.GetExtension(filepath);
+                var name = Path.GetFileName(filepath);
+                if (this.m_Convert.ChekFileExt(extName, this.m_ConvertFormat))
                 {
-                    // Reset each reused item to a fresh state so leftovers from an earlier run on
-                    // another page do not carry over.
-                    item.Converter = m_Convert;
-                    item.Status = StatusType.Init;
+                    item.Converter = this.m_Convert;
+                    item.Status = StatusType.Ready;
                     item.PersentValue = 0;
                     item.PersentPercentStr = "0%";
                     item.ItemIsChecked = true;
                     item.PageRangeSave = "全部";
                     item.PageRangeSaveShow = "全部";
                     item.Error = null;
-
-                    // m_FileNameList is the duplicate guard; it must always hold exactly the paths
-                    // in m_ConvertList.
-                    if (!m_FileNameList.Contains(strFilePath))
+                    // The path check stops an entry that is already shown from being added twice
+                    // and from having its pages read a second time.
+                    if (!m_FileNameList.Contains(filepath))
                     {
-                        m_ConvertList.Add(item);
-                        m_FileNameList.Add(item.SourceFilePath);
-
-                        //获取页数比较耗时的放后面
-                        Task.Factory.StartNew(() => LoadDocumentPages(item));
+                        this.m_ConvertList.Add(item);
+                        this.m_FileNameList.Add(item.SourceFilePath);
+                        // Page counting runs off the UI thread; LoadDocumentPages marshals its
+                        // list changes back through the Dispatcher.
+                        Task.Factory.StartNew(() =>
+                        {
+                            this.LoadDocumentPages(item);
+                        });
                     }
                 }
             }
-
-            InitUI();
+            this.InitUI();
         }
 
         private void PageFileList_Unloaded(object sender, RoutedEventArgs e)
         {
-            FileConvertChannel.Singleton.EndConverted -= new EventHandler<EventArgs>(Singleton_EndConverted);
+            FileConvertChannel.Singleton.EndConverted -= Singleton_EndConverted;
         }
 
-        /// <summary>
-        /// 初始化界面
-        /// </summary>
         private void InitUI()
         {
-            FileCheckedChanged();
-            FileNameWidthChanged();
-
-            //仅输出PDF
-            if (m_ConvertFormat == ConvertFormat.OfficeToPdf)
+            this.FileCheckedChanged();
+            this.FileNameWidthChanged();
+            // For PdfSplit the mode box starts on index 1, the second item in the markup.
+            if (this.m_ConvertFormat == ConvertFormat.PdfSplit)
             {
-                PdfSplitMode.SelectedIndex = 1;
+                this.PdfSplitMode.SelectedIndex = 1;
             }
-
-            //压缩文件大小
             NumEdit.Value = SystemInfos.Singleton.CompressionStrength;
-            CompressMode.SelectedIndex = (int)SystemInfos.Singleton.CompressionMode;
-            CompressStrength.SelectedIndex = (int)SystemInfos.Singleton.CompressionLevel;
+            this.CompressMode.SelectedIndex = (int)SystemInfos.Singleton.CompressionMode;
+            this.CompressStrength.SelectedIndex = (int)SystemInfos.Singleton.CompressionLevel;
         }
 
         /// <summary>
-        /// 选择按钮点击事件
+        /// 浏览按钮
         /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         private void BtnBrowser_Click(object sender, RoutedEventArgs e)
         {
-            string result = SelectFolder();
-            if (result != null)
+            string the_path = SelectFolder();
+
+            if (the_path != null)
             {
-                string strerr = "";
-                if (!FileConvertChannel.IsDirHaveRight(result, ref strerr))
+                string result = "";
+                if (!FileConvertChannel.IsDirHaveRight(the_path, ref result))
                 {
-                    FileConvertChannel.ShowMessage(strerr, false);
+                    FileConvertChannel.ShowMessage(result, false);
                     return;
                 }
 
-                SystemInfos.Singleton.OutputDir = Path.Combine(result, SoftUtility.SoftInfo.SoftName);
+                // The output folder is a subfolder named after the software inside the chosen
+                // folder, and only after the write-permission check has passed.
+                SystemInfos.Singleton.OutputDir = Path.Combine(the_path, SoftUtility.SoftInfo.SoftName);
                 SystemInfos.Singleton.OnPropertyChanged("OutputDir");
                 SystemInfos.Singleton.IsCustomPathMode = false;
             }
         }
 
+        /// <summary>
+        /// 选择文件夹
+        /// </summary>
         public string SelectFolder()
         {
-            CommonOpenFileDialog dialog = new CommonOpenFileDialog { IsFolderPicker = true };
-            if (dialog.ShowDialog() == CommonFileDialogResult.Ok)
+            var dlg = new CommonOpenFileDialog()
             {
-                return dialog.FileName;
+                IsFolderPicker = true,
+            };
+
+            var result = dlg.ShowDialog();
+            if (result == CommonFileDialogResult.Ok)
+            {
+                return dlg.FileName;
             }
 
             return null;
         }
 
         /// <summary>
-        /// 转换开始事件
+        /// Raised from the conversion channel, possibly off the UI thread, so the panel change goes
+        /// through Dispatcher.Invoke.
         /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         private void Singleton_StartConverted(object sender, EventArgs e)
         {
-            this.Dispatcher.Invoke(() =>
+            this.Dispatcher.Invoke(new Action(() =>
             {
                 this.SettingPanel.IsEnabled = false;
-            });
+            }));
         }
 
-        /// <summary>
-        /// 转换停止事件
-        /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         private void Singleton_EndConverted(object sender, EventArgs e)
         {
-            this.Dispatcher.Invoke(() =>
+            this.Dispatcher.Invoke(new Action(() =>
             {
                 this.SettingPanel.IsEnabled = true;
                 this.AllFileChecked.IsChecked = false;
                 SystemInfos.Singleton.OnPropertyChanged("CurrentConverterShow");
-            });
+            }));
         }
 
+
         /// <summary>
-        /// 列表改变事件
+        /// Renumbers every row from 1 on any add, remove, move or clear, so FileIndex always
+        /// matches the visible order.
         /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         private void ConvertList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            //重排序
-            for (int i = 0; i < m_ConvertList.Count; i++)
+            for (int i = 0; i < this.m_ConvertList.Count; i++)
             {
-                // FileIndex is 1-based; for three rows it becomes 1, 2, 3 after any change.
-                m_ConvertList[i].FileIndex = i + 1;
+                this.m_ConvertList[i].FileIndex = (i + 1);
             }
         }
 
         /// <summary>
-        /// 开始转换
+        /// 开始转换文件
         /// </summary>
-        /// <param name="itemInfomations">要转换的队列</param>
         public void StartConvert(List<ItemInfomation> itemInfomations = null)
         {
-            if (m_ConvertList.Count <= 0)
+            if (this.m_ConvertList.Count <= 0)
             {
                 FileConvertChannel.ShowMessage("请先添加要转换的文件", false);
                 return;
             }
-
-            List<ItemInfomation> lstItem = new List<ItemInfomation>();
-            List<ItemInfomation> lstItem2 = new List<ItemInfomation>();
-
-            // 需要处理待添加文件
-            List<ItemInfomation> lstTempData = itemInfomations != null ? itemInfomations : new List<ItemInfomation>(m_ConvertList);
-            //检查是否有重复的文件，添加到队列
-            Dictionary<string, int> dicItemCountByName = new Dictionary<string, int>();
-            for (int i = 0; i < lstTempData.Count; i++)
+            List<ItemInfomation> selectList = new List<ItemInfomation>();
+            List<ItemInfomation> SourceList = new List<ItemInfomation>();
+            List<ItemInfomation> loadingPageList = new List<ItemInfomation>();
+            if (itemInfomations != null)
             {
-                ItemInfomation item = lstTempData[i];
-                // An item goes further if it is still Init or is ticked; an Init item that is not
-                // ticked is skipped by the branches below.
-                if (item.Status == StatusType.Init || item.ItemIsChecked)
+                SourceList = itemInfomations;
+            }
+            else
+            {
+                SourceList = this.m_ConvertList.ToList();
+            }
+            Dictionary<string, int> noRepeats = new Dictionary<string, int>();
+            for (int i = 0; i < SourceList.Count; i++)
+            {
+                ItemInfomation infomation = SourceList[i];
+                if (infomation.Status == StatusType.Ready || infomation.ItemIsChecked)
                 {
-                    // Any selected item still reading its page count blocks the whole start, so no
-                    // item is sent with an unknown page count.
-                    if (item.TotalPagesStr == "读取中")
+                    // "读取中" is the page-count text while pages are still being read; one such item
+                    // stops the whole start, because page counts and ranges are not final yet.
+                    if (infomation.TotalPagesStr == "读取中")
                     {
-                        lstItem2.Add(item);
+                        loadingPageList.Add(infomation);
+                        continue;
                     }
-                    else if (item.ItemIsChecked)
+                    else if(infomation.ItemIsChecked)
                     {
-                        // 初始化
-                        item.Status = StatusType.Waiting;
-                        item.PersentValue = 0;
-                        lstItem.Add(item);
+                        infomation.Status = StatusType.Waiting;
+                        infomation.PersentValue = 0;
+                        selectList.Add(infomation);
 
-                        //统计同名文件个数
-                        string name = Path.GetFileNameWithoutExtension(item.SourceFilePath);
-                        if (dicItemCountByName.ContainsKey(name))
+                        string fileName = Path.GetFileNameWithoutExtension(infomation.SourceFilePath);
+                        // Counts checked items by file name without extension; two sources with
+                        // the same name in different folders count as a repeat here.
+                        if (noRepeats.ContainsKey(fileName))
                         {
-                            dicItemCountByName[name]++;
+                            noRepeats[fileName]++;
                         }
-                        else
-                        {
-                            dicItemCountByName.Add(name, 1);
+                        else {
+                            noRepeats.Add(fileName, 1);
                         }
                     }
-                }
+                    
+                };
             }
 
-            if (lstItem2.Count > 0)
+            if (loadingPageList.Count > 0)
             {
                 FileConvertChannel.ShowMessage("当前文件页面正在读取中，请读取结束后再进行转换操作。", false);
                 return;
             }
 
-            if (lstItem.Count <= 0)
+            if (selectList.Count <= 0)
             {
                 FileConvertChannel.ShowMessage("请勾选需要转换的文件!", false);
                 return;
             }
 
-            //检查重名文件
+            // The same-name check runs only in custom path mode, and any name seen twice blocks
+            // the whole batch.
             if (SystemInfos.Singleton.IsCustomPathMode)
             {
-                foreach (var count in dicItemCountByName.Values)
+                foreach (var item in noRepeats.Values)
                 {
-                    if (count > 1)
+                    if (item > 1)
                     {
                         FileConvertChannel.ShowMessage("当前转换列表中有相同的文件，请检查!", false);
                         return;
@@ -373,298 +350,270 @@ namespace PDFConvert
                 }
             }
 
-            //图片转PDF或者PDF转图片
-            if (m_ConvertFormat == ConvertFormat.ImgToPdf || m_ConvertFormat == ConvertFormat.PDFToImg && SystemInfos.Singleton.IsCombineImagesToPDF)
+
+            // RotatePage, and JPG when images are combined into one PDF, produce a single output
+            // from many inputs, so at least two checked files are required.
+            if (this.m_ConvertFormat == ConvertFormat.RotatePage
+                || (m_ConvertFormat == ConvertFormat.JPG && SystemInfos.Singleton.IsCombineImagesToPDF))
             {
-                // 当时当按钮为全部合并时，添加的文件数必须大于1才能转换
-                if (lstItem.Count <= 1)
+                if (selectList.Count <= 1)
                 {
-                    FileConvertChannel.ShowMessage(string.Format("请添加{0}个或{0}个以上文件进行合并", Common.Utility.NumberToChinese(2)), false);
+                    FileConvertChannel.ShowMessage(string.Format("请添加{0}个或{0}个以上文件进行合并", PDFConvert.Common.Utility.NumberToChinese(2)), false);
                     return;
                 }
-
-                FileConvertChannel.Singleton.RunForList(lstItem.ToArray());
+                FileConvertChannel.Singleton.RunForList(selectList.ToArray());
             }
-            //进行加密
-            else if (m_ConvertFormat == ConvertFormat.PDFEncrypt)
+            else if (this.m_ConvertFormat == ConvertFormat.Decrypt)//只支持为pdf文件类型选择
             {
-                // The password dialog is shown for the first item only; its OwnPassword is then
-                // copied to every other item.
-                WinPassword drp = new WinPassword(lstItem[0].Converter, lstItem[0], true);
-                drp.ShowDialog();
-
-                //设置密码保护
-                List<ItemInfomation> lstItem3 = new List<ItemInfomation>();
-                if (lstItem.Count > 1)
+                //弹出窗口合格输入任务中pdf文件里的要解密的原密码
+                var WinPwd = new WinPassword(selectList[0].Converter, selectList[0], true);
+                WinPwd.ShowDialog();
+                List<ItemInfomation> newList = new List<ItemInfomation>();
+                if (selectList.Count > 1)
                 {
-                    // Select mutates the items in place, so lstItem and lstItem3 hold the same
-                    // objects.
-                    lstItem3 = lstItem.Select(x =>
+                    //将任务列表中所有文件的原密码参数与输入的原密码保持一致
+                    newList = selectList.Select(x =>
                     {
-                        x.OwnPassword = lstItem[0].OwnPassword;
+                        x.OwnPassword = selectList[0].OwnPassword;
                         return x;
                     }).ToList();
                 }
-                else if (lstItem.Count == 1)
+                else if (selectList.Count == 1)
                 {
-                    lstItem3.Add(lstItem[0]);
+                    newList.Add(selectList[0]);
                 }
-
-                //检查密码
-                List<ItemInfomation> lstCheckinfo = lstItem3.Where(x => string.IsNullOrWhiteSpace(x.OwnPassword)).ToList();
-                if (lstItem3.Count <= 0 || lstCheckinfo.Count() > 0)
+                //取出任务中未输入原密码的文件
+                List<ItemInfomation> passwordNotList = newList.Where(x => string.IsNullOrWhiteSpace(x.OwnPassword)).ToList();
+                if (newList.Count <= 0 || passwordNotList.Count() > 0)
                 {
-                    lstItem3 = lstItem3.Except(lstCheckinfo).ToList();
-                    foreach (ItemInfomation itemInfo in lstCheckinfo)
+                    //取差级，只留下输入原密码的文件去执行转换任务
+                    newList = newList.Except(passwordNotList).ToList();
+                    foreach (var item in passwordNotList)
                     {
-                        itemInfo.Status = StatusType.SetPasswordError;
+                        //将未输入原密码的文件状态改为“需解密”，界面有操作提示“点击输入解密密码”
+                        item.Status = StatusType.NeedDecrypt;
                     }
                 }
-
-                FileConvertChannel.Singleton.RunForList(lstItem3.ToArray());
-            }
-            else if (m_ConvertFormat == ConvertFormat.PDFMerge)
-            {
-                FileConvertChannel.Singleton.RunForList(lstItem.ToArray());
-            }
-            //水印
-            else if (m_ConvertFormat == ConvertFormat.PDFStamp)
-            {
-                // Stamping is started from the dialog rather than queued here.
-                DlgPdfStamp win = new DlgPdfStamp(lstItem.ToArray());
-                win.ShowDialog();
-            }
-            //添加到任务
-            else
-            {
-                FileConvertChannel.Singleton.AddConvert(lstItem.ToArray());
+                // RunForList is called even when every file was filtered out, so it may receive an
+                // empty array.
+                FileConvertChannel.Singleton.RunForList(newList.ToArray());
             }
 
-            // Refreshes the main window's view of the shared list after any of the branches above.
+            else if (this.m_ConvertFormat ==ConvertFormat.Office2Pdf)
+            {
+                FileConvertChannel.Singleton.RunForList(selectList.ToArray());
+            }
+            else if (this.m_ConvertFormat == ConvertFormat.Stamp)
+            {
+                // Stamping does not queue anything here; the stamp dialog receives the selected
+                // items.
+                DlgPdfStamp dialog = new DlgPdfStamp(selectList.ToArray());
+                dialog.ShowDialog();
+            }
+            else {
+                // Every other format is queued through AddConvert instead of RunForList.
+                FileConvertChannel.Singleton.AddConvert(selectList.ToArray());
+            }
+
             SystemInfos.Singleton.OnPropertyChanged("CurrentConverterShow");
         }
 
-        /// <summary>
-        /// 获取相应转换格式的文件扩展名
-        /// </summary>
-        /// <returns>文本类型扩展名</returns>
         public string GetFileFilter()
         {
-            return m_Convert.GetFileExt(m_ConvertFormat);
+            return this.m_Convert.GetFileExt(this.m_ConvertFormat);
         }
 
         /// <summary>
-        /// 添加文件
+        /// 添加文件按钮
         /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         public void BtnAddFile_Click(object sender, RoutedEventArgs e)
         {
             OpenFileDialog();
         }
 
         /// <summary>
-        /// 打开文件夹
+        /// 打开目录按钮
         /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         private void BtnOpenPath_Click(object sender, RoutedEventArgs e)
         {
             try
             {
                 if (Directory.Exists(SystemInfos.Singleton.OutputDir))
                 {
-                    System.Diagnostics.Process.Start("explorer.exe", SystemInfos.Singleton.OutputDir);
+                    Process.Start("explorer.exe", SystemInfos.Singleton.OutputDir);
                 }
                 else
                 {
-                    if (!Directory.Exists(SystemInfos.Singleton.OutputDir))
+                    // This branch runs only when the folder is missing, so it is created first and
+                    // then opened; a failure in either step shows the folder-missing message.
+                    if (!System.IO.Directory.Exists(SystemInfos.Singleton.OutputDir))
                     {
-                        Directory.CreateDirectory(SystemInfos.Singleton.OutputDir);
+                        System.IO.Directory.CreateDirectory(SystemInfos.Singleton.OutputDir);
                     }
-
-                    System.Diagnostics.Process.Start("explorer.exe", SystemInfos.Singleton.OutputDir);
+                    Process.Start("explorer.exe", SystemInfos.Singleton.OutputDir);
                 }
             }
             catch (Exception)
             {
                 FileConvertChannel.ShowMessage("该目录不存在" + Environment.NewLine + SystemInfos.Singleton.OutputDir, false);
             }
+
         }
 
         /// <summary>
-        /// 打开文件
+        /// 打开文件选择对话框
         /// </summary>
         private void OpenFileDialog()
         {
-            // Adding is blocked while a conversion is running so the list does not change under
-            // the running job.
+            // Adding files is ignored while a conversion is still running.
             if (!FileConvertChannel.Singleton.IsFinished)
             {
                 return;
             }
-
-            OpenFileDialog dialog = new OpenFileDialog();
-            dialog.Multiselect = true;
-            dialog.Filter = m_Convert.GetFileExt(m_ConvertFormat);
-            if (dialog.ShowDialog() == true)
+            var dlg = new Microsoft.Win32.OpenFileDialog()
             {
-                AddFiles(dialog.FileNames);
+                Multiselect = true,
+                Filter = this.m_Convert.GetFileExt(this.m_ConvertFormat),
+            };
+            var result = dlg.ShowDialog();
+            if (result == true)
+            {
+                this.AddFiles(dlg.FileNames, false);
             }
         }
 
-        /// <summary>
-        /// 添加文件
-        /// </summary>
-        /// <param name="filePaths">要添加的文件信息列表</param>
-        /// <param name="isFolder">是否为文件夹</param>
         private void AddFiles(string[] filePaths, bool isFolder = false)
         {
-            // 错误结果计数
-            int errorCount = 0;
-            // Counted apart from errorCount so the summary message can report both.
-            int duplicationCount = 0;
-            foreach (string strFilePath in filePaths)
+            int unSupportCount = 0;
+            int repeatCount = 0;
+            // Each path is checked first for a supported extension, then for a duplicate path;
+            // only files passing both are added and have their pages read in the background.
+            foreach (var filepath in filePaths)
             {
-                // 获取文件的扩展名
-                string extension = Path.GetExtension(strFilePath);
-                // 获取文件名
-                string name = Path.GetFileName(strFilePath);
+                var extName = Path.GetExtension(filepath);
+                var name = Path.GetFileName(filepath);
 
-                if (!m_Convert.ChekFileExt(extension, m_ConvertFormat))
+                if (!this.m_Convert.ChekFileExt(extName, this.m_ConvertFormat))
                 {
-                    errorCount++;
+                    unSupportCount++;
+                    continue;
                 }
-                else
+                if (m_FileNameList.Contains(filepath))
                 {
-                    //判断有没有重复文件
-                    if (m_FileNameList.Contains(strFilePath))
-                    {
-                        duplicationCount++;
-                        continue;
-                    }
-                    else
-                    {
-                        ItemInfomation item = new ItemInfomation
-                        {
-                            SourceFilePath = strFilePath,
-                            Status = StatusType.Init,
-                            PageRangeSave = "全部",
-                            Converter = m_Convert,
-                        };
-                        m_ConvertList.Add(item);
-                        m_FileNameList.Add(item.SourceFilePath);
-
-                        //获取页数比较耗时的放后面
-                        Task.Factory.StartNew(() => LoadDocumentPages(item));
-                    }
+                    repeatCount++;
+                    continue;
                 }
+                ItemInfomation item = new ItemInfomation()
+                {
+                    SourceFilePath = filepath,
+                    Status = StatusType.Ready,
+                    PageRangeSave = "全部",
+                    Converter = this.m_Convert, 
+                };
+                this.m_ConvertList.Add(item);
+                this.m_FileNameList.Add(item.SourceFilePath);
+                Task.Factory.StartNew(() =>
+                {
+                    this.LoadDocumentPages(item);
+                });
             }
 
-            // 添加结果提示
-            if (errorCount > 0 || duplicationCount > 0)
+            if (unSupportCount > 0 || repeatCount > 0)
             {
-                // Several files get the count; a single file gets its own message below.
+                // Several files get the combined filtered count; a single file gets its own
+                // message below.
                 if (filePaths.Length > 1)
                 {
-                    FileConvertChannel.ShowMessage(string.Format("已经为您过滤{0}个无法识别或已存在的文件", errorCount + duplicationCount), false);
+                    FileConvertChannel.ShowMessage(string.Format("已经为您过滤{0}个无法识别或已存在的文件", (unSupportCount + repeatCount)), false);
                 }
-                else if (errorCount == 1 && filePaths.Length == 1)
+                else if (unSupportCount == 1 && filePaths.Length == 1)
                 {
                     FileConvertChannel.ShowMessage("无法识别该文件格式", false);
                 }
-                else if (duplicationCount == 1 && filePaths.Length == 1)
-                {
+                else if(repeatCount == 1 && filePaths.Length == 1){
                     FileConvertChannel.ShowMessage("列表中已存在该文件", false);
                 }
             }
-
-            //初始化选择框
-            FileCheckedChanged();
-            FileNameWidthChanged();
+            this.FileCheckedChanged();
+            this.FileNameWidthChanged();
         }
 
         /// <summary>
-        /// 加载文档
+        /// 读取pdf文件的总页数
         /// </summary>
-        /// <param name="item">待加载的文档</param>
         private void LoadDocumentPages(ItemInfomation item)
         {
             try
             {
-                // Runs on a worker thread; GetPageCount returns -1 for an encrypted file and -2
-                // for a read failure, and both are handled in finally.
-                item.TotalPages = m_Convert.GetPageCount(item);
+                item.TotalPages = this.m_Convert.GetPageCount(item);
                 item.TotalPagesStr = item.TotalPages.ToString();
                 item.MaxConvertPages = item.TotalPages;
-
-                FileInfo fileInfo = new FileInfo(item.SourceFilePath);
-                // Sizes of 1 MB or more show as MB, others as KB; 1,572,864 bytes gives "1.50MB"
-                // and 512,000 bytes gives "500.00KB".
-                item.FileSize = (float)fileInfo.Length / 1024 / 1024 >= 1 ? 
-                    string.Format("{0:F2}", (float)fileInfo.Length / 1024 / 1024) + "MB" : 
-                    string.Format("{0:F2}", (float)fileInfo.Length / 1024) + "KB";
+                //获取文件体积
+                var m_SelectFile = new FileInfo(item.SourceFilePath);
+                // Shows MB when the file is at least 1 MiB, otherwise KB, both to two decimals;
+                // for example 1,572,864 bytes shows as 1.50MB and 524,288 bytes as 512.00KB.
+                item.FileSize = (m_SelectFile.Length / 1024f / 1024f) >= 1 ? string.Format("{0:F2}", (m_SelectFile.Length / 1024f / 1024f)) + "MB" : string.Format("{0:F2}", (m_SelectFile.Length / 1024f)) + "KB";
             }
             catch (Exception ex)
             {
-                // List changes must go through the dispatcher because the ObservableCollection is
-                // bound to the grid.
-                this.Dispatcher.Invoke(() =>
+                // On an exception the item is removed from both lists on the UI thread, but the
+                // finally block below still runs after the return.
+                this.Dispatcher.Invoke(new Action(() =>
                 {
                     FileConvertChannel.ShowMessage(ex.Message, false);
-                    m_ConvertList.Remove(item);
+                    this.m_ConvertList.Remove(item);
                     m_FileNameList.Remove(item.SourceFilePath);
-                });
+                }));
+                return;
             }
             finally
             {
-                //文档加密输入密码
-                this.Dispatcher.Invoke(() =>
+                this.Dispatcher.Invoke(new Action(() =>
                 {
-                    if (item.TotalPages == -1)
+                    // The password dialog runs on the UI thread; if it is cancelled, the file is
+                    // removed from the list.
+                    if (item.TotalPages == -1)//授权密码弹窗输入密码
                     {
                         item.TotalPagesStr = "已加密";
-                        WinPassword drp = new WinPassword(m_Convert, item, false);
-                        bool? result = drp.ShowDialog();
-                        // Closing or cancelling the password dialog removes the file from the
-                        // list.
-                        if (!(result.HasValue && result.Value))
+                        var winPassword = new WinPassword(this.m_Convert, item);
+                        var result = winPassword.ShowDialog();
+                        if (result != true)
                         {
-                            m_ConvertList.Remove(item);
+                            this.m_ConvertList.Remove(item);
                             m_FileNameList.Remove(item.SourceFilePath);
                         }
                     }
-                    else if (item.TotalPages == -2)
+                    else if (item.TotalPages == -2)//授权密码弹窗 弹出窗口信息
                     {
                         FileConvertChannel.ShowMessage("文档读取失败，" + item.Error.Message, false);
-                        m_ConvertList.Remove(item);
+                        this.m_ConvertList.Remove(item);
                         m_FileNameList.Remove(item.SourceFilePath);
                     }
-
-                    //初始话文档页码
-                    switch (m_ConvertFormat)
+                    // Format defaults are applied even to an item just removed above, since this
+                    // switch runs whatever the page-count result was.
+                    switch (this.m_ConvertFormat)
                     {
-                        // Page lists and compression quality are set only after the page count is
-                        // known.
-                        case ConvertFormat.OfficeToPdf:
-                            m_Convert.InitPageList(item, true, true);
-                            PdfSplitMode_Changed(item);
+                        case ConvertFormat.PdfSplit:
+                            this.m_Convert.InitPageList(item, true,true);
+                            this.PdfSplitMode_Changed(item);
                             break;
-                        case ConvertFormat.MSOfficeCompress:
-                        case ConvertFormat.WPSOfficeCompress:
-                        case ConvertFormat.OfficeCompress:
-                        case ConvertFormat.PDFCompress:
+                        case ConvertFormat.PdfCompress:
+                        case ConvertFormat.Word2Pdf:
+                        case ConvertFormat.Ppt2Pdf:
+                        case ConvertFormat.Excel2Pdf:
                             SetCompressQuality(new ItemInfomation[] { item });
                             break;
                     }
-                });
-
-                //同步到主界面
-                if (this.Dispatcher.Invoke(() => m_ConvertList.Contains(item)))
+                }));
+                // Only items still in the page list after the checks above are recorded in the
+                // shared list, and by path so that each file appears once.
+                if (this.Dispatcher.Invoke(() => this.m_ConvertList.Contains(item)))
                 {
                     lock (SystemInfos.Singleton.CurrentConverterListLock)
                     {
-                        if (SystemInfos.Singleton.CurrentConverterFileList.Count == 0)
+                        // The Count == 0 branch is covered by the All check as well; both add the
+                        // item when no shared entry has this path.
+                        if (SystemInfos.Singleton.CurrentConverterFileList.Count == 0)//给当前转换器文件列表中添加文件
                         {
                             SystemInfos.Singleton.CurrentConverterFileList.Add(item);
                         }
@@ -678,26 +627,23 @@ namespace PDFConvert
         }
 
         /// <summary>
-        /// 添加文件夹
+        /// 添加文件夹按钮
         /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         public void BtnAddFolder_Click(object sender, RoutedEventArgs e)
         {
             if (!FileConvertChannel.Singleton.IsFinished)
             {
                 return;
             }
-
-            String filePath = SelectFolder();
+            string filePath = SelectFolder();
             if (filePath != null)
             {
                 try
                 {
-                    List<string> pathList = FileConvertChannel.GetAllFiles(filePath);
-                    AddFiles(pathList.ToArray(), true);
+                    var fileList = FileConvertChannel.GetAllFiles(filePath);
+                    this.AddFiles(fileList.ToArray(), true);
                 }
-                catch (Exception ex)
+                catch(Exception ex)
                 {
                     FileConvertChannel.ShowMessage(ex.Message, false);
                 }
@@ -705,49 +651,38 @@ namespace PDFConvert
         }
 
         /// <summary>
-        /// 清空列表
+        /// 清除按钮
         /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         public void BtnClear_Click(object sender, RoutedEventArgs e)
         {
             if (!FileConvertChannel.Singleton.IsFinished)
             {
                 return;
             }
-
-            if (m_ConvertList.Count <= 0)
+            if (this.m_ConvertList.Count <= 0)
             {
                 return;
             }
-
             if (FileConvertChannel.ShowMessage("是否从列表中移除所有文件?", true))
             {
-                ClearList();
+                this.ClearList();
             }
         }
 
         /// <summary>
-        /// 清空列表
+        /// The shared list is cleared under its lock before the page lists, so a later Loaded does
+        /// not restore the removed files.
         /// </summary>
         public void ClearList()
         {
-            // The shared list is cleared under its lock because worker threads add to it in
-            // LoadDocumentPages.
             lock (SystemInfos.Singleton.CurrentConverterListLock)
             {
                 SystemInfos.Singleton.CurrentConverterFileList.Clear();
             }
-
-            m_ConvertList?.Clear();
-            m_FileNameList?.Clear();
+            this.m_ConvertList?.Clear();
+            this.m_FileNameList?.Clear();
         }
 
-        /// <summary>
-        /// 单个移除文件
-        /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         private void BtnRemove_Click(object sender, RoutedEventArgs e)
         {
             if (!FileConvertChannel.Singleton.IsFinished)
@@ -755,45 +690,39 @@ namespace PDFConvert
                 FileConvertChannel.ShowMessage("当前有任务正在执行，无法进行操作", false);
                 return;
             }
-
             if (!FileConvertChannel.ShowMessage("是否从列表中移除该文件?", true))
             {
                 return;
             }
-
+            // Placeholder so delItem is never null; it is removed only when the Any callback found
+            // a shared entry with the same path.
             ItemInfomation delItem = new ItemInfomation();
-            // These row buttons act on SelectedItem, not on their Tag, so they rely on the click
-            // having selected the row first.
-            ItemInfomation itemInfo = dataFileList.SelectedItem as ItemInfomation;
-            if (itemInfo != null)
+            ItemInfomation item = this.dataFileList.SelectedItem as ItemInfomation;
+            if (item != null)
             {
                 lock (SystemInfos.Singleton.CurrentConverterListLock)
                 {
-                    // Any is used only to find the matching shared instance; it may be a different
-                    // object from the row, so it is matched by path.
                     if (SystemInfos.Singleton.CurrentConverterFileList.Any(x =>
                     {
-                        if (x.SourceFilePath == itemInfo.SourceFilePath)
+                        if (x.SourceFilePath == item.SourceFilePath)
                         {
                             delItem = x;
                             return true;
                         }
-
                         return false;
                     }))
                     {
                         SystemInfos.Singleton.CurrentConverterFileList.Remove(delItem);
                     }
                 }
-
-                // Marked Canceled before removal so code still holding the item can see it was
-                // withdrawn.
-                itemInfo.Status = StatusType.Canceled;
-                m_ConvertList.Remove(itemInfo);
-                m_FileNameList.Remove(itemInfo.SourceFilePath);
-
-                //最后一个文件删除情况,删除列表为空时恢复转换按钮
-                if (m_ConvertList.Count <= 0)
+                // Removed status is set before the row is dropped; PageLoaded's keep test looks
+                // for shared entries with this status.
+                item.Status = StatusType.Removed;
+                this.m_ConvertList.Remove(item);
+                m_FileNameList.Remove(item.SourceFilePath);
+                // Removing the last row raises the end-of-conversion event, which re-enables the
+                // settings panel.
+                if (this.m_ConvertList.Count <= 0)
                 {
                     FileConvertChannel.Singleton.OnEndConvert(true);
                 }
@@ -802,46 +731,35 @@ namespace PDFConvert
 
         private void BtnOpenFolder_Click(object sender, RoutedEventArgs e)
         {
-            ItemInfomation itemInfo = dataFileList.SelectedItem as ItemInfomation;
-            if (itemInfo != null)
+            ItemInfomation item = this.dataFileList.SelectedItem as ItemInfomation;
+            if (item != null)
             {
-                OpenFile(itemInfo, false);
+                OpenFile(item, false);
             }
         }
 
-        /// <summary>
-        /// 打开已转换完成的文件
-        /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         private void BtnOpenFile_Click(object sender, RoutedEventArgs e)
         {
-            ItemInfomation itemInfo = dataFileList.SelectedItem as ItemInfomation;
-            if (itemInfo != null)
+            ItemInfomation item = this.dataFileList.SelectedItem as ItemInfomation;
+            if (item != null)
             {
-                OpenFile(itemInfo, true);
+                OpenFile(item, true);
             }
         }
 
-        /// <summary>
-        /// 打开文件,打开所在文件夹,定位文件
-        /// </summary>
-        /// <param name="itemInfo">文件项目信息</param>
-        /// <param name="isOpenFile">是否是打开文件</param>
         private void OpenFile(ItemInfomation itemInfo, bool isOpenFile)
         {
-            string path = itemInfo.FileConvertPath;
+            string sourceFilePath = itemInfo.FileConvertPath;
             if (isOpenFile)
             {
-                if (!File.Exists(path))
-                {
-                    path = itemInfo.SourceFilePath;
-                }
 
-                //打开文件
+                if (!File.Exists(sourceFilePath))
+                {
+                    sourceFilePath = itemInfo.SourceFilePath;
+                }
                 try
                 {
-                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(path) { UseShellExecute = true });
+                    Process.Start(new ProcessStartInfo(sourceFilePath) { UseShellExecute = true });
                 }
                 catch (Exception)
                 {
@@ -850,144 +768,113 @@ namespace PDFConvert
             }
             else
             {
-                //定位文件
-                if (!File.Exists(path) && !Directory.Exists(path))
+                if (!File.Exists(sourceFilePath) && !Directory.Exists(sourceFilePath))
                 {
-                    path = itemInfo.SourceFilePath;
+                    sourceFilePath = itemInfo.SourceFilePath;
                 }
-                if (File.Exists(path) || Directory.Exists(path))
+                if (File.Exists(sourceFilePath) || Directory.Exists(sourceFilePath))
                 {
-                    GeneralUtility.OpenFolderAndSelectFile(path);
+                    GeneralUtility.OpenFolderAndSelectFile(sourceFilePath);
                 }
+
             }
         }
 
-        /// <summary>
-        /// 改变文件的加入状态
-        /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
+        //单个单击文件名称图标进行转换
         private void Image_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            ItemInfomation itemInfo = dataFileList.SelectedItem as ItemInfomation;
-            if (itemInfo == null)
+            ItemInfomation item = this.dataFileList.SelectedItem as ItemInfomation;
+            if (item == null)
             {
                 FileConvertChannel.ShowMessage("读取出错,请重新操作!", false);
                 return;
             }
-
-            if (itemInfo.TotalPagesStr == "读取中")
+            if (item.TotalPagesStr == "读取中")
             {
                 FileConvertChannel.ShowMessage("当前文档正在读取中，不可操作!", false);
                 return;
             }
-
-            // 单个转换
-            if (itemInfo.Status == StatusType.Init || 
-                itemInfo.Status == StatusType.Succeed || 
-                itemInfo.Status == StatusType.SetPasswordError || 
-                itemInfo.Status == StatusType.Failed)
+            // A click on a finished, failed or password-needing row resets it to Ready and starts
+            // a one-file conversion; a ReadyToStar row moves to Waiting and a Waiting row moves to
+            // Error.
+            if (item.Status == StatusType.Ready|| item.Status == StatusType.Completed|| item.Status == StatusType.NeedDecrypt|| item.Status == StatusType.Error)
             {
-                //已完成和已取消的
-                if (itemInfo.Status == StatusType.Succeed || 
-                    itemInfo.Status == StatusType.SetPasswordError || 
-                    itemInfo.Status == StatusType.Failed)
+                if (item.Status == StatusType.Completed || item.Status == StatusType.NeedDecrypt || item.Status == StatusType.Error)
                 {
-                    itemInfo.ItemIsChecked = true;
-                    itemInfo.PersentValue = 0;
-                    itemInfo.Status = StatusType.Init;
+                    item.ItemIsChecked = true;
+                    item.PersentValue = 0;
+                    item.Status = StatusType.Ready;
                 }
-
-                itemInfo.ItemIsChecked = true;
-                List<ItemInfomation> lstInfo = new List<ItemInfomation>();
-                lstInfo.Add(itemInfo);
-
-                //数据统计
-                FileConvertChannel.Singleton.SendBuriedCode?.Invoke(DataCollectionLogContentTypeEnum.otherOperation, new List<object>() { "单个转换", lstInfo });
-                StartConvert(lstInfo);
-                return;
+                item.ItemIsChecked = true;
+                List<ItemInfomation> newList = new List<ItemInfomation>() { item };
+				//单机开始转换埋点
+				FileConvertChannel.Singleton.SendBuriedCode?.Invoke(ValdeLia.Model.DataCollectionLogContentTypeEnum.Conversion,
+						new List<object>() {
+						"单个转换",
+					    newList
+						});
+                this.StartConvert(newList);
             }
-            else if (itemInfo.Status == StatusType.WordToPdfing)
+            else if (item.Status == StatusType.ReadyToStar)
             {
-                itemInfo.Status = StatusType.Waiting;
-            }
-            else if (itemInfo.Status == StatusType.Waiting)
+                item.Status = StatusType.Waiting;
+            }else if(item.Status == StatusType.Waiting)
             {
-                itemInfo.Status = StatusType.Failed;
+                item.Status = StatusType.Error;
             }
         }
 
-        /// <summary>
-        /// 窗口拖拽效果检测
-        /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
-        private void Grid_Drop(object sender, DragEventArgs e)
+        private void Grid_Drop(object sender, System.Windows.DragEventArgs e)
         {
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
                 List<string> pathList = new List<string>();
-                // Each dropped path can be a folder; GetAllFiles expands it before filtering in
-                // AddFiles.
-                foreach (string path in e.Data.GetData(DataFormats.FileDrop) as string[])
+                string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
+                foreach (var file in files)
                 {
-                    List<string> paths = FileConvertChannel.GetAllFiles(path);
-                    pathList.AddRange(paths.ToArray());
+                    // Each dropped path goes through GetAllFiles, so dropped folders contribute
+                    // their files as well.
+                    var fileList = FileConvertChannel.GetAllFiles(file);
+                    pathList.AddRange(fileList.ToArray());
                 }
-
-                AddFiles(pathList.ToArray());
+                this.AddFiles(pathList.ToArray());
             }
         }
 
-        /// <summary>
-        /// 窗口拖拽效果检测
-        /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
-        private void Grid_DragEnter(object sender, DragEventArgs e)
+        private void Grid_DragEnter(object sender, System.Windows.DragEventArgs e)
         {
-            e.Effects = e.Data.GetDataPresent(DataFormats.FileDrop)
-                ? DragDropEffects.Copy
-                : DragDropEffects.None;
+            e.Effects = e.Data.GetDataPresent(DataFormats.FileDrop) ? System.Windows.DragDropEffects.Copy : System.Windows.DragDropEffects.None;
         }
 
         /// <summary>
-        /// 获取点击的Tag对象
+        /// Walks up the visual tree from the hit element; it returns the row found, or null when
+        /// the point is not inside a row.
         /// </summary>
-        /// <param name="e">事件参数</param>
-        /// <returns>Tag对象</returns>
         private object GetDataGridHitTest(MouseButtonEventArgs e)
         {
-            Point pt = e.GetPosition(dataFileList);
-            DependencyObject result = dataFileList.InputHitTest(pt) as DependencyObject;
-            while (result != null)
+            Point hitPoint = e.GetPosition(this.dataFileList);
+            DependencyObject hitObject = this.dataFileList.InputHitTest(hitPoint) as DependencyObject;
+            while (hitObject != null)
             {
-                if (result is DataGridRow)
+                if (hitObject is DataGridRow)
                 {
-                    break;
+                    return hitObject;
                 }
-
-                result = VisualTreeHelper.GetParent(result);
+                hitObject = VisualTreeHelper.GetParent(hitObject);
             }
-
-            return result;
+            return hitObject;
         }
 
-        /// <summary>
-        /// 窗口鼠标按下事件,空白处点击取消队列选择状态
-        /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         private void DataFileList_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             try
             {
-                // A click outside any row clears the selection; hit-test errors are ignored so the
-                // click still goes through.
-                if (!(GetDataGridHitTest(e) is DataGridRow))
+                // A click outside any row clears the selection, so row buttons that read
+                // SelectedItem do not act on a stale row.
+                if (!(this.GetDataGridHitTest(e) is DataGridRow))
                 {
-                    dataFileList.Focus();
-                    dataFileList.SelectedIndex = -1;
+                    this.dataFileList.Focus();
+                    this.dataFileList.SelectedIndex = -1;
                 }
             }
             catch (Exception)
@@ -995,137 +882,107 @@ namespace PDFConvert
             }
         }
 
-        /// <summary>
-        /// 打开文件添加
-        /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         private void BtnNavigateUI_Click(object sender, RoutedEventArgs e)
         {
-            OpenFileDialog();
+            this.OpenFileDialog();
         }
 
-        /// <summary>
-        /// 点击开始转换
-        /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         private void BtnStartConvert_Click(object sender, RoutedEventArgs e)
         {
-            // The same button starts or cancels, depending on whether the channel is idle.
+            // When idle, every row is reset to Ready with no error before the batch starts; when a
+            // run is active the button instead clears the running tasks.
             if (FileConvertChannel.Singleton.IsFinished)
             {
-                //重置之前失败的状态
-                foreach (ItemInfomation item in m_ConvertList)
+                foreach (var item in this.m_ConvertList)
                 {
                     item.Error = null;
                     item.PersentValue = 0;
-                    item.Status = StatusType.Init;
+                    item.Status = StatusType.Ready;
                 }
-
-                if (m_ConvertList.Count() > 0)
+                if (m_ConvertList.Count > 0)
                 {
-                    FileConvertChannel.Singleton.SendBuriedCode?.Invoke(DataCollectionLogContentTypeEnum.otherOperation, new List<object>() { "开始转换", m_ConvertList.ToList() });
+                    //界面上的开始转换按钮埋点
+                    FileConvertChannel.Singleton.SendBuriedCode?.Invoke(ValdeLia.Model.DataCollectionLogContentTypeEnum.Conversion,
+                           new List<object>() {
+                               "开始转换",
+                               m_ConvertList.ToList()
+                           });
                 }
 
-                //开始添加任务转换
-                StartConvert();
+                this.StartConvert();
+                return;
             }
-            else
+
+			if (FileConvertChannel.Singleton.MainWindowParentHwnd != IntPtr.Zero && !FileConvertChannel.Singleton.IsClearTask)
             {
-                // Cancel is skipped when there is no parent window handle or a clear is already in
-                // progress.
-                if (FileConvertChannel.Singleton.MainWindowParentHwnd != IntPtr.Zero && !FileConvertChannel.Singleton.IsClearTask)
+                CppInteractiveManager.StartShady(FileConvertChannel.Singleton.MainWindowParentHwnd);
+                // Clearing runs off the UI thread, between StartShady and EndShady on the main
+                // window handle.
+                Task.Run(() =>
                 {
-                    CppInteractiveManager.StartShady(FileConvertChannel.Singleton.MainWindowParentHwnd);
-                    // Clearing runs off the UI thread so the page stays responsive; the shade is
-                    // removed after the clear finishes.
-                    Task.Run(() =>
-                    {
-                        FileConvertChannel.Singleton.ClearList(false, false);
-                        CppInteractiveManager.EndShady(FileConvertChannel.Singleton.MainWindowParentHwnd);
-                    });
-                }
+                    FileConvertChannel.Singleton.ClearList(false, false);
+                    CppInteractiveManager.EndShady(FileConvertChannel.Singleton.MainWindowParentHwnd);
+                });
             }
         }
 
-        /// <summary>
-        /// 判断是否为数字
-        /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         private void PdfSplitMode_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            // Blocks non-digit keystrokes only; pasted text is not checked here.
-            Regex regex = new Regex("[^0-9]+");
-            e.Handled = regex.IsMatch(e.Text);
+            // Blocks any typed text with a non-digit, so the every-N-pages box only takes digits;
+            // pasted text is not checked here.
+            Regex myReg = new Regex("[^0-9]+");
+            e.Handled = myReg.IsMatch(e.Text);
         }
 
-        /// <summary>
-        /// 范围输入变化事件
-        /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         private void PdfSplitMode_TextChanged(object sender, TextChangedEventArgs e)
         {
-            PdfSplitMode_Changed();
+            this.PdfSplitMode_Changed();
         }
 
-        /// <summary>
-        /// PDF分割切换提示
-        /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         private void PdfSplitMode_Changed(object sender, SelectionChangedEventArgs e)
         {
-            SystemInfos.Singleton.IsPDFSplitByPage = PdfSplitMode.SelectedIndex == 1;
-            PdfSplitMode_Changed();
+            SystemInfos.Singleton.IsPDFSplitByPage = this.PdfSplitMode.SelectedIndex == 1;
+            this.PdfSplitMode_Changed();
         }
 
-        /// <summary>
-        /// PDF分割切换提示
-        /// </summary>
         private void PdfSplitMode_Changed()
         {
-            foreach (ItemInfomation itemInfo in m_ConvertList)
+            foreach (var item in this.m_ConvertList)
             {
-                // Only idle or finished items take the new split settings; queued or running items
-                // keep theirs.
-                if (itemInfo.Status == StatusType.Init || itemInfo.Status == StatusType.Succeed || itemInfo.Status == StatusType.SetPasswordError)
+                // Only rows that are not queued or running are updated, so split settings cannot
+                // change items already in a run.
+                if(item.Status == StatusType.Ready || item.Status == StatusType.Completed || item.Status == StatusType.NeedDecrypt)
                 {
-                    m_Convert.InitPageList(itemInfo, true, true);
-                    PdfSplitMode_Changed(itemInfo);
+                    this.m_Convert.InitPageList(item, true, true);
+                    PdfSplitMode_Changed(item);
                 }
             }
         }
 
         /// <summary>
-        /// PDF分割切换提示
+        /// 页面中点击拆分方式的不同选项，此方法将该选项对应拆分方式设置给任务对象
         /// </summary>
-        /// <param name="itemInfo">文档信息</param>
         private void PdfSplitMode_Changed(ItemInfomation itemInfo)
         {
-            // An empty page list means no pages could be listed, so the range falls back to all
-            // pages.
+            // Rows with no page list keep the whole range "全部" and their previous pattern.
             if (itemInfo.Pagelist != null && itemInfo.Pagelist.Count > 0)
             {
                 if (SystemInfos.Singleton.IsPDFSplitByPage)
                 {
-                    itemInfo.Pattern = ConvertPattern.Batch;
-                    itemInfo.PageRangeSave = PdfSplitTextBox_Every.Text;
+                    itemInfo.Pattern = ConvertPattern.SplitByPage;
+                    itemInfo.PageRangeSave = this.PdfSplitTextBox_Every.Text;
                     itemInfo.PageRangeSaveShow = "每" + itemInfo.PageRangeSave + "页分割";
                 }
                 else
                 {
-                    itemInfo.Pattern = ConvertPattern.Scope;
-                    itemInfo.PageRangeSave = PdfSplitTextBox_Customize.Text;
+                    itemInfo.Pattern = ConvertPattern.Customize;
+                    itemInfo.PageRangeSave = this.PdfSplitTextBox_Customize.Text;
                     itemInfo.PageRangeSaveShow = string.Format("自定义,共{0}页", itemInfo.MaxConvertPages);
-
-                    // When the custom range is used, an emptied every-N box is reset to 1 so later
-                    // switching back has a valid count.
-                    if (string.IsNullOrWhiteSpace(PdfSplitTextBox_Every.Text))
+                    // Keeps the every-N box non-empty while custom mode is active, so switching
+                    // back to by-page mode has a value.
+                    if (string.IsNullOrWhiteSpace(this.PdfSplitTextBox_Every.Text))
                     {
-                        PdfSplitTextBox_Every.Text = "1";
+                        this.PdfSplitTextBox_Every.Text = "1";
                     }
                 }
             }
@@ -1134,103 +991,82 @@ namespace PDFConvert
                 itemInfo.PageRangeSave = "全部";
             }
         }
-        #region 点击全选
+
         /// <summary>
-        /// 点击全选
+        /// 全选或取消全选列表中的文件
         /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         private void ImagesCheckBox_Click(object sender, RoutedEventArgs e)
         {
-            CheckBox info = sender as CheckBox;
-
-            foreach (ItemInfomation item in m_ConvertList)
+            CheckBox btn = sender as CheckBox;
+            foreach (var item in this.m_ConvertList)
             {
-                // Assumes the header check box always has a value; a null IsChecked would throw
-                // here.
-                item.ItemIsChecked = info.IsChecked.Value;
+                item.ItemIsChecked = btn.IsChecked.Value;
             }
         }
-        #endregion
 
-        #region 选择页码
         /// <summary>
-        /// 选择页码
+        /// 设置pdf文件拆分属性，预览要拆分的图片
         /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         private void SelectPageNumber_Click(object sender, RoutedEventArgs e)
         {
             if (!SoftUtility.SoftInfo.AllPermissions)
             {
-                NonmemberTips win = new NonmemberTips(true);
-                win.ShowDialog();
+                NonmemberTips nonmemberTips = new NonmemberTips(true);
+                nonmemberTips.ShowDialog();
                 return;
             }
-
             ItemInfomation itemInfo = (sender as FrameworkElement).Tag as ItemInfomation;
-            // The range can be changed only for idle or finished items.
-            if (itemInfo.Status != StatusType.Init &&
-                itemInfo.Status != StatusType.Succeed &&
-                itemInfo.Status != StatusType.SetPasswordError)
+            // Page selection is only allowed while the item is Ready, Completed or NeedDecrypt.
+            if (itemInfo.Status != StatusType.Ready && itemInfo.Status != StatusType.Completed && itemInfo.Status != StatusType.NeedDecrypt)
             {
                 return;
             }
-
-            //初始化数据，文档分割需要获取留白列表
-            if (m_Convert is PdfSplit || m_Convert is Img2Pdf)
+            if (this.m_Convert is PdfSplit || this.m_Convert is Img2Pdf)
             {
-                m_Convert.InitPageList(itemInfo, true, true);
+
+                this.m_Convert.InitPageList(itemInfo, true, true);
             }
             else
             {
-                m_Convert.InitPageList(itemInfo, false, false);
+                this.m_Convert.InitPageList(itemInfo, false, false);
             }
-
-            PageNumberSelection pageWin;
-            if (SystemInfos.Singleton.CurrentConverter == ConvertFormat.OfficeToPdf)
+            PageNumberSelection pageNumberSelection;
+            if (SystemInfos.Singleton.CurrentConverter == ConvertFormat.PdfSplit)
             {
-                pageWin = new PageNumberSelection(itemInfo.Converter, itemInfo, true);
+                pageNumberSelection = new PageNumberSelection(itemInfo.Converter, itemInfo, true);
             }
             else
             {
-                pageWin = new PageNumberSelection(itemInfo.Converter, itemInfo, false);
+                pageNumberSelection = new PageNumberSelection(itemInfo.Converter, itemInfo);
             }
-
-            pageWin.ShowDialog();
-
-            // After picking a range, a finished item is set back to Init and ticked so it runs
-            // again.
-            if (itemInfo.Status != StatusType.Init)
+            pageNumberSelection.ShowDialog();
+            // After the dialog, an item in any other state is reset to Ready and checked so the
+            // new range takes effect on the next run.
+            if (itemInfo.Status != StatusType.Ready)
             {
                 itemInfo.PersentValue = 0;
-                itemInfo.Status = StatusType.Init;
+                itemInfo.Status = StatusType.Ready;
                 itemInfo.ItemIsChecked = true;
             }
         }
-        #endregion
 
-        #region 顺序调整
         /// <summary>
-        /// 上移
+        /// 上调
         /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         private void ListSortUp_Click(object sender, RoutedEventArgs e)
         {
             try
             {
-                ImagesButton imagesButton = sender as ImagesButton;
-                if (imagesButton == null || imagesButton.Tag == null)
+                ImagesButton channel = sender as ImagesButton;
+                if (channel == null || channel.Tag == null)
                 {
                     return;
                 }
-
-                ItemInfomation itemInfo = imagesButton.Tag as ItemInfomation;
-                int index = m_ConvertList.IndexOf(itemInfo);
-                // Moving the first row up or the last row down throws and is ignored by the catch,
-                // so the ends are no-ops.
-                m_ConvertList.Move(index, index - 1);
+                ItemInfomation itemInfo = channel.Tag as ItemInfomation;
+                // If the item is first or last, Move gets an index out of range and the exception
+                // is swallowed, so nothing changes.
+                int index = this.m_ConvertList.IndexOf(itemInfo);
+                this.m_ConvertList.Move(index, index - 1);
             }
             catch
             {
@@ -1238,39 +1074,30 @@ namespace PDFConvert
         }
 
         /// <summary>
-        /// 下移
+        /// 下调
         /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         private void ListSortDown_Click(object sender, RoutedEventArgs e)
         {
             try
             {
-                ImagesButton imagesButton = sender as ImagesButton;
-                if (imagesButton == null || imagesButton.Tag == null)
+                ImagesButton channel = sender as ImagesButton;
+                if (channel == null || channel.Tag == null)
                 {
                     return;
                 }
+                ItemInfomation itemInfo = channel.Tag as ItemInfomation;
+                int index = this.m_ConvertList.IndexOf(itemInfo);
+                this.m_ConvertList.Move(index, index + 1);
 
-                ItemInfomation itemInfo = imagesButton.Tag as ItemInfomation;
-                int index = m_ConvertList.IndexOf(itemInfo);
-                m_ConvertList.Move(index, index + 1);
             }
             catch (Exception)
             {
             }
         }
-        #endregion
 
-        /// <summary>
-        /// 文件合并方式事件
-        /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         private void ImagesRadioButton_Checked(object sender, RoutedEventArgs e)
         {
             ImagesRadioButton btn = sender as ImagesRadioButton;
-
             switch (btn.Name)
             {
                 case "OutOldDocument":
@@ -1291,30 +1118,26 @@ namespace PDFConvert
                 case "PaginationByWorkbook":
                     SystemInfos.Singleton.IsAutomaticallyPaginate = false;
                     break;
+                default:
+                    break;
             }
-
-            //切换转换模式
-            foreach (ItemInfomation itemInfo in m_ConvertList)
+            // Every radio change resets every item's pattern to Speed or Compatibility,
+            // overwriting a split pattern set earlier.
+            foreach (var item in m_ConvertList)
             {
-                // Any radio change resets every item's Pattern to Speed or Compatibility,
-                // overwriting a split pattern set earlier.
-                itemInfo.Pattern = SystemInfos.Singleton.IsDocConvertOfSpeed ? ConvertPattern.Speed : ConvertPattern.Compatibility;
+                item.Pattern = SystemInfos.Singleton.IsDocConvertOfSpeed ? ConvertPattern.Speed : ConvertPattern.Compatibility;
             }
         }
 
-        /// <summary>
-        /// 选中状态改变
-        /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
-        private void FileChecked(object sender, RoutedEventArgs e)
+        private void FileChecked(object sender, System.Windows.RoutedEventArgs e)
         {
-            FileCheckedChanged();
+            this.FileCheckedChanged();
         }
 
         private void FileCheckedChanged()
         {
-            if (m_ConvertList.All(x => x.ItemIsChecked))
+            // All is true for an empty list, so the header box is checked when no files are shown.
+            if (this.m_ConvertList.All(x => x.ItemIsChecked == true))
             {
                 this.AllFileChecked.IsChecked = true;
             }
@@ -1324,131 +1147,130 @@ namespace PDFConvert
             }
         }
 
-        /// <summary>
-        /// 大小改变事件
-        /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
         private void DataFileList_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            FileNameWidthChanged();
+            this.FileNameWidthChanged();
         }
 
         private void FileNameWidthChanged()
         {
-            int no1 = 0;
-            int no2 = 0;
-            foreach (DataGridColumn column in dataFileList.Columns)
+            #region 测试大小
+            int column = 0;
+            int tempColumn = 0;
+            foreach (var item in this.dataFileList.Columns)
             {
-                if (column.Visibility == Visibility.Visible)
+                if (item.Visibility == Visibility.Visible)
                 {
-                    no2++;
+                    tempColumn++;
                 }
             }
+            // Counts hidden columns out of six; for example two hidden columns make the name width
+            // 0.42 of the grid, and one hidden column makes it 0.21.
+            column = 6 - tempColumn;
 
-            // The grid has six columns, so no1 is the number hidden; with four visible, no1 = 2.
-            no1 = 6 - no2;
-
-            // Two or more hidden give the name more room: width 1000 with no1 = 2 gives 420; with
-            // no1 = 0 it gives 160.
-            if (no1 >= 2)
+            if (column >= 2)
             {
-                foreach (ItemInfomation item in m_ConvertList)
+                foreach (var item in this.m_ConvertList)
                 {
-                    item.FileNameWidth = Math.Round(dataFileList.ActualWidth * (0.22 + 0.1 * no1), 1);
+                    item.FileNameWidth = Math.Round(this.dataFileList.ActualWidth * (0.22 + 0.1 * column), 1);
                 }
             }
             else
             {
-                foreach (ItemInfomation item in m_ConvertList)
+                foreach (var item in this.m_ConvertList)
                 {
-                    item.FileNameWidth = Math.Round(dataFileList.ActualWidth * (0.16 + 0.05 * no1), 1);
+                    item.FileNameWidth = Math.Round(this.dataFileList.ActualWidth * (0.16 + 0.05 * column), 1);
                 }
             }
+            #endregion
         }
-
+        #region 压缩Combobox响应
         /// <summary>
-        /// 压缩val值
+        /// 压缩文件强度设置输入框响应
         /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
         private void CompressMode_Changed(object sender, RoutedEventArgs e)
         {
             SystemInfos.Singleton.CompressionStrength = NumEdit.Value;
-            SetCompressQuality();
+            this.SetCompressQuality(null);
         }
 
         /// <summary>
-        /// 压缩模式切换
+        /// 压缩文件强度选择Combobox响应
         /// </summary>
-        /// <param name="sender">事件参数</param>
-        /// <param name="e">事件参数</param>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
         private void CompressModeSelected_Changed(object sender, SelectionChangedEventArgs e)
         {
-            if (sender == CompressMode && CompressMode.SelectedIndex >= 0)
-                SystemInfos.Singleton.CompressionMode = (CompressionModeEnum)CompressMode.SelectedIndex;
-            else if (sender == CompressStrength && CompressStrength.SelectedIndex >= 0)
-                SystemInfos.Singleton.CompressionLevel = (CompressionLevelEnum)CompressStrength.SelectedIndex;
-            SetCompressQuality();
+            if (sender == this.CompressMode && this.CompressMode.SelectedIndex >= 0)
+                SystemInfos.Singleton.CompressionMode = (CompressionModeEnum)this.CompressMode.SelectedIndex;
+            else if (sender == this.CompressStrength && this.CompressStrength.SelectedIndex >= 0)
+                SystemInfos.Singleton.CompressionLevel = (CompressionLevelEnum)this.CompressStrength.SelectedIndex;
+            this.SetCompressQuality(null);
         }
 
         /// <summary>
-        /// 设置压缩率
+        /// Does nothing before InitializeComponent is done, since the selection events can fire
+        /// while the XAML is still loading.
         /// </summary>
-        /// <param name="itemInfos"></param>
         private void SetCompressQuality(ItemInfomation[] itemInfos = null)
         {
-            // Selection events fire during InitializeComponent, before the page is ready.
             if (!this.IsInitialized)
-            {
                 return;
-            }
-
-            // 50 is the default for medium strength or an unknown level.
-            int val = 50;
-            if (SystemInfos.Singleton.CompressionMode == CompressionModeEnum.自定义)
+            int quality = 50;
+            if (SystemInfos.Singleton.CompressionMode == CompressionModeEnum.EnterPressurization)
             {
-                val = SystemInfos.Singleton.CompressionStrength;
+                quality = SystemInfos.Singleton.CompressionStrength;
             }
             else
             {
                 switch (SystemInfos.Singleton.CompressionLevel)
                 {
-                    case CompressionLevelEnum.轻度压缩: val = 70; break;
-                    case CompressionLevelEnum.中度压缩: val = 50; break;
-                    case CompressionLevelEnum.高度压缩: val = 30; break;
-                    default: val = 50; break;
+                    case CompressionLevelEnum.Strong:
+                        quality = 30;
+                        break;
+                    case CompressionLevelEnum.medium:
+                        quality = 50;
+                        break;
+                    case CompressionLevelEnum.Small:
+                        quality = 70;
+                        break;
+                    default://新建时默认强度
+                        quality = 50;
+                        break;
                 }
             }
-
-            //压缩质量数值相反,需要取反
-            val = 100 - val;
-
+            // The level is flipped into a quality value: strength 30 becomes quality 70, and Small
+            // (70) becomes 30.
+            quality = 100 - quality;
+            // With null, every row gets the new quality; a single-file array is passed when one
+            // file has just finished loading.
             if (itemInfos == null)
             {
-                itemInfos = m_ConvertList.ToArray();
+                itemInfos = this.m_ConvertList.ToArray();
             }
-
-            foreach (ItemInfomation item in itemInfos)
+            foreach (var item in itemInfos)
             {
-                // Each compress format writes its own quality field; other formats leave the
-                // options unchanged.
-                switch (m_ConvertFormat)
+                switch (this.m_ConvertFormat)
                 {
-                    case ConvertFormat.PDFCompress:
-                        item.OfficeOptions.PDFCompressQuality = val;
+                    case ConvertFormat.PdfCompress:
+                        item.OfficeOptions.PDFCompressQuality = quality;
                         break;
-                    case ConvertFormat.MSOfficeCompress:
-                        item.OfficeOptions.WordCompressQuality = val;
+                    case ConvertFormat.Word2Pdf:
+                        item.OfficeOptions.WordCompressQuality = quality;
                         break;
-                    case ConvertFormat.WPSOfficeCompress:
-                        item.OfficeOptions.PPTCompressQuality = val;
+                    case ConvertFormat.Ppt2Pdf:
+                        item.OfficeOptions.PPTCompressQuality = quality;
                         break;
-                    case ConvertFormat.OfficeCompress:
-                        item.OfficeOptions.ExcelCompressQuality = val;
+                    case ConvertFormat.Excel2Pdf:
+                        item.OfficeOptions.ExcelCompressQuality = quality;
+                        break;
+                    default:
                         break;
                 }
             }
         }
+        #endregion
     }
 }
