@@ -307,16 +307,16 @@ namespace PDFConvert
                 return;
             }
 
-            List<ItemInfomation> lstItem = new List<ItemInfomation>();
-            List<ItemInfomation> lstItem2 = new List<ItemInfomation>();
+            List<ItemInfomation> selectList = new List<ItemInfomation>();
+            List<ItemInfomation> loadingPageList = new List<ItemInfomation>();
 
             // 需要处理待添加文件
-            List<ItemInfomation> lstTempData = itemInfomations != null ? itemInfomations : new List<ItemInfomation>(m_ConvertList);
+            List<ItemInfomation> sourceList = itemInfomations != null ? itemInfomations : new List<ItemInfomation>(m_ConvertList);
             //检查是否有重复的文件，添加到队列
-            Dictionary<string, int> dicItemCountByName = new Dictionary<string, int>();
-            for (int i = 0; i < lstTempData.Count; i++)
+            Dictionary<string, int> itemCountByName = new Dictionary<string, int>();
+            for (int i = 0; i < sourceList.Count; i++)
             {
-                ItemInfomation item = lstTempData[i];
+                ItemInfomation item = sourceList[i];
                 // An item goes further if it is still Init or is ticked; an Init item that is not
                 // ticked is skipped by the branches below.
                 if (item.Status == StatusType.Init || item.ItemIsChecked)
@@ -325,36 +325,36 @@ namespace PDFConvert
                     // item is sent with an unknown page count.
                     if (item.TotalPagesStr == "读取中")
                     {
-                        lstItem2.Add(item);
+                        loadingPageList.Add(item);
                     }
                     else if (item.ItemIsChecked)
                     {
                         // 初始化
                         item.Status = StatusType.Waiting;
                         item.PersentValue = 0;
-                        lstItem.Add(item);
+                        selectList.Add(item);
 
                         //统计同名文件个数
                         string name = Path.GetFileNameWithoutExtension(item.SourceFilePath);
-                        if (dicItemCountByName.ContainsKey(name))
+                        if (itemCountByName.ContainsKey(name))
                         {
-                            dicItemCountByName[name]++;
+                            itemCountByName[name]++;
                         }
                         else
                         {
-                            dicItemCountByName.Add(name, 1);
+                            itemCountByName.Add(name, 1);
                         }
                     }
                 }
             }
 
-            if (lstItem2.Count > 0)
+            if (loadingPageList.Count > 0)
             {
                 FileConvertChannel.ShowMessage("当前文件页面正在读取中，请读取结束后再进行转换操作。", false);
                 return;
             }
 
-            if (lstItem.Count <= 0)
+            if (selectList.Count <= 0)
             {
                 FileConvertChannel.ShowMessage("请勾选需要转换的文件!", false);
                 return;
@@ -363,7 +363,7 @@ namespace PDFConvert
             //检查重名文件
             if (SystemInfos.Singleton.IsCustomPathMode)
             {
-                foreach (var count in dicItemCountByName.Values)
+                foreach (var count in itemCountByName.Values)
                 {
                     if (count > 1)
                     {
@@ -377,67 +377,67 @@ namespace PDFConvert
             if (m_ConvertFormat == ConvertFormat.ImgToPdf || m_ConvertFormat == ConvertFormat.PDFToImg && SystemInfos.Singleton.IsCombineImagesToPDF)
             {
                 // 当时当按钮为全部合并时，添加的文件数必须大于1才能转换
-                if (lstItem.Count <= 1)
+                if (selectList.Count <= 1)
                 {
                     FileConvertChannel.ShowMessage(string.Format("请添加{0}个或{0}个以上文件进行合并", Common.Utility.NumberToChinese(2)), false);
                     return;
                 }
 
-                FileConvertChannel.Singleton.RunForList(lstItem.ToArray());
+                FileConvertChannel.Singleton.RunForList(selectList.ToArray());
             }
             //进行加密
             else if (m_ConvertFormat == ConvertFormat.PDFEncrypt)
             {
                 // The password dialog is shown for the first item only; its OwnPassword is then
                 // copied to every other item.
-                WinPassword drp = new WinPassword(lstItem[0].Converter, lstItem[0], true);
-                drp.ShowDialog();
+                WinPassword winPassword = new WinPassword(selectList[0].Converter, selectList[0], true);
+                winPassword.ShowDialog();
 
                 //设置密码保护
-                List<ItemInfomation> lstItem3 = new List<ItemInfomation>();
-                if (lstItem.Count > 1)
+                List<ItemInfomation> newList = new List<ItemInfomation>();
+                if (selectList.Count > 1)
                 {
-                    // Select mutates the items in place, so lstItem and lstItem3 hold the same
+                    // Select mutates the items in place, so selectList and newList hold the same
                     // objects.
-                    lstItem3 = lstItem.Select(x =>
+                    newList = selectList.Select(x =>
                     {
-                        x.OwnPassword = lstItem[0].OwnPassword;
+                        x.OwnPassword = selectList[0].OwnPassword;
                         return x;
                     }).ToList();
                 }
-                else if (lstItem.Count == 1)
+                else if (selectList.Count == 1)
                 {
-                    lstItem3.Add(lstItem[0]);
+                    newList.Add(selectList[0]);
                 }
 
                 //检查密码
-                List<ItemInfomation> lstCheckinfo = lstItem3.Where(x => string.IsNullOrWhiteSpace(x.OwnPassword)).ToList();
-                if (lstItem3.Count <= 0 || lstCheckinfo.Count() > 0)
+                List<ItemInfomation> passwordNotList = newList.Where(x => string.IsNullOrWhiteSpace(x.OwnPassword)).ToList();
+                if (newList.Count <= 0 || passwordNotList.Count() > 0)
                 {
-                    lstItem3 = lstItem3.Except(lstCheckinfo).ToList();
-                    foreach (ItemInfomation itemInfo in lstCheckinfo)
+                    newList = newList.Except(passwordNotList).ToList();
+                    foreach (ItemInfomation itemInfo in passwordNotList)
                     {
                         itemInfo.Status = StatusType.SetPasswordError;
                     }
                 }
 
-                FileConvertChannel.Singleton.RunForList(lstItem3.ToArray());
+                FileConvertChannel.Singleton.RunForList(newList.ToArray());
             }
             else if (m_ConvertFormat == ConvertFormat.PDFMerge)
             {
-                FileConvertChannel.Singleton.RunForList(lstItem.ToArray());
+                FileConvertChannel.Singleton.RunForList(selectList.ToArray());
             }
             //水印
             else if (m_ConvertFormat == ConvertFormat.PDFStamp)
             {
                 // Stamping is started from the dialog rather than queued here.
-                DlgPdfStamp win = new DlgPdfStamp(lstItem.ToArray());
+                DlgPdfStamp win = new DlgPdfStamp(selectList.ToArray());
                 win.ShowDialog();
             }
             //添加到任务
             else
             {
-                FileConvertChannel.Singleton.AddConvert(lstItem.ToArray());
+                FileConvertChannel.Singleton.AddConvert(selectList.ToArray());
             }
 
             // Refreshes the main window's view of the shared list after any of the branches above.
@@ -624,8 +624,8 @@ namespace PDFConvert
                     if (item.TotalPages == -1)
                     {
                         item.TotalPagesStr = "已加密";
-                        WinPassword drp = new WinPassword(m_Convert, item, false);
-                        bool? result = drp.ShowDialog();
+                        WinPassword winPassword = new WinPassword(m_Convert, item, false);
+                        bool? result = winPassword.ShowDialog();
                         // Closing or cancelling the password dialog removes the file from the
                         // list.
                         if (!(result.HasValue && result.Value))
@@ -899,12 +899,12 @@ namespace PDFConvert
                 }
 
                 itemInfo.ItemIsChecked = true;
-                List<ItemInfomation> lstInfo = new List<ItemInfomation>();
-                lstInfo.Add(itemInfo);
+                List<ItemInfomation> newList = new List<ItemInfomation>();
+                newList.Add(itemInfo);
 
                 //数据统计
-                FileConvertChannel.Singleton.SendBuriedCode?.Invoke(DataCollectionLogContentTypeEnum.otherOperation, new List<object>() { "单个转换", lstInfo });
-                StartConvert(lstInfo);
+                FileConvertChannel.Singleton.SendBuriedCode?.Invoke(DataCollectionLogContentTypeEnum.otherOperation, new List<object>() { "单个转换", newList });
+                StartConvert(newList);
                 return;
             }
             else if (itemInfo.Status == StatusType.WordToPdfing)
@@ -1336,33 +1336,33 @@ namespace PDFConvert
 
         private void FileNameWidthChanged()
         {
-            int no1 = 0;
-            int no2 = 0;
+            int hiddenColumns = 0;
+            int visibleColumns = 0;
             foreach (DataGridColumn column in dataFileList.Columns)
             {
                 if (column.Visibility == Visibility.Visible)
                 {
-                    no2++;
+                    visibleColumns++;
                 }
             }
 
-            // The grid has six columns, so no1 is the number hidden; with four visible, no1 = 2.
-            no1 = 6 - no2;
+            // The grid has six columns; with four visible, hiddenColumns = 2.
+            hiddenColumns = 6 - visibleColumns;
 
-            // Two or more hidden give the name more room: width 1000 with no1 = 2 gives 420; with
-            // no1 = 0 it gives 160.
-            if (no1 >= 2)
+            // Two or more hidden give the name more room: width 1000 with two hidden gives 420;
+            // with none hidden it gives 160.
+            if (hiddenColumns >= 2)
             {
                 foreach (ItemInfomation item in m_ConvertList)
                 {
-                    item.FileNameWidth = Math.Round(dataFileList.ActualWidth * (0.22 + 0.1 * no1), 1);
+                    item.FileNameWidth = Math.Round(dataFileList.ActualWidth * (0.22 + 0.1 * hiddenColumns), 1);
                 }
             }
             else
             {
                 foreach (ItemInfomation item in m_ConvertList)
                 {
-                    item.FileNameWidth = Math.Round(dataFileList.ActualWidth * (0.16 + 0.05 * no1), 1);
+                    item.FileNameWidth = Math.Round(dataFileList.ActualWidth * (0.16 + 0.05 * hiddenColumns), 1);
                 }
             }
         }

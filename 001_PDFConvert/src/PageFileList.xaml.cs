@@ -280,20 +280,20 @@ namespace PDFConvert {
                 return;
             }
             List<ItemInfomation> selectList = new List<ItemInfomation>();
-            List<ItemInfomation> SourceList = new List<ItemInfomation>();
+            List<ItemInfomation> sourceList = new List<ItemInfomation>();
             List<ItemInfomation> loadingPageList = new List<ItemInfomation>();
             if (itemInfomations != null)
             {
-                SourceList = itemInfomations;
+                sourceList = itemInfomations;
             }
             else
             {
-                SourceList = this.m_ConvertList.ToList();
+                sourceList = this.m_ConvertList.ToList();
             }
-            Dictionary<string, int> noRepeats = new Dictionary<string, int>();
-            for (int i = 0; i < SourceList.Count; i++)
+            Dictionary<string, int> itemCountByName = new Dictionary<string, int>();
+            for (int i = 0; i < sourceList.Count; i++)
             {
-                ItemInfomation infomation = SourceList[i];
+                ItemInfomation infomation = sourceList[i];
                 if (infomation.Status == StatusType.Ready || infomation.ItemIsChecked)
                 {
                     // "读取中" is the page-count text while pages are still being read; one such item
@@ -312,12 +312,12 @@ namespace PDFConvert {
                         string fileName = Path.GetFileNameWithoutExtension(infomation.SourceFilePath);
                         // Counts checked items by file name without extension; two sources with
                         // the same name in different folders count as a repeat here.
-                        if (noRepeats.ContainsKey(fileName))
+                        if (itemCountByName.ContainsKey(fileName))
                         {
-                            noRepeats[fileName]++;
+                            itemCountByName[fileName]++;
                         }
                         else {
-                            noRepeats.Add(fileName, 1);
+                            itemCountByName.Add(fileName, 1);
                         }
                     }
                     
@@ -340,7 +340,7 @@ namespace PDFConvert {
             // the whole batch.
             if (SystemInfos.Singleton.IsCustomPathMode)
             {
-                foreach (var item in noRepeats.Values)
+                foreach (var item in itemCountByName.Values)
                 {
                     if (item > 1)
                     {
@@ -366,8 +366,8 @@ namespace PDFConvert {
             else if (this.m_ConvertFormat == ConvertFormat.Decrypt)//只支持为pdf文件类型选择
             {
                 //弹出窗口合格输入任务中pdf文件里的要解密的原密码
-                var WinPwd = new WinPassword(selectList[0].Converter, selectList[0], true);
-                WinPwd.ShowDialog();
+                var winPassword = new WinPassword(selectList[0].Converter, selectList[0], true);
+                winPassword.ShowDialog();
                 List<ItemInfomation> newList = new List<ItemInfomation>();
                 if (selectList.Count > 1)
                 {
@@ -549,10 +549,10 @@ namespace PDFConvert {
                 item.TotalPagesStr = item.TotalPages.ToString();
                 item.MaxConvertPages = item.TotalPages;
                 //获取文件体积
-                var m_SelectFile = new FileInfo(item.SourceFilePath);
+                var fileInfo = new FileInfo(item.SourceFilePath);
                 // Shows MB when the file is at least 1 MiB, otherwise KB, both to two decimals;
                 // for example 1,572,864 bytes shows as 1.50MB and 524,288 bytes as 512.00KB.
-                item.FileSize = (m_SelectFile.Length / 1024f / 1024f) >= 1 ? string.Format("{0:F2}", (m_SelectFile.Length / 1024f / 1024f)) + "MB" : string.Format("{0:F2}", (m_SelectFile.Length / 1024f)) + "KB";
+                item.FileSize = (fileInfo.Length / 1024f / 1024f) >= 1 ? string.Format("{0:F2}", (fileInfo.Length / 1024f / 1024f)) + "MB" : string.Format("{0:F2}", (fileInfo.Length / 1024f)) + "KB";
             }
             catch (Exception ex)
             {
@@ -1057,12 +1057,12 @@ namespace PDFConvert {
         {
             try
             {
-                ImagesButton channel = sender as ImagesButton;
-                if (channel == null || channel.Tag == null)
+                ImagesButton imagesButton = sender as ImagesButton;
+                if (imagesButton == null || imagesButton.Tag == null)
                 {
                     return;
                 }
-                ItemInfomation itemInfo = channel.Tag as ItemInfomation;
+                ItemInfomation itemInfo = imagesButton.Tag as ItemInfomation;
                 // If the item is first or last, Move gets an index out of range and the exception
                 // is swallowed, so nothing changes.
                 int index = this.m_ConvertList.IndexOf(itemInfo);
@@ -1080,12 +1080,12 @@ namespace PDFConvert {
         {
             try
             {
-                ImagesButton channel = sender as ImagesButton;
-                if (channel == null || channel.Tag == null)
+                ImagesButton imagesButton = sender as ImagesButton;
+                if (imagesButton == null || imagesButton.Tag == null)
                 {
                     return;
                 }
-                ItemInfomation itemInfo = channel.Tag as ItemInfomation;
+                ItemInfomation itemInfo = imagesButton.Tag as ItemInfomation;
                 int index = this.m_ConvertList.IndexOf(itemInfo);
                 this.m_ConvertList.Move(index, index + 1);
 
@@ -1155,31 +1155,31 @@ namespace PDFConvert {
         private void FileNameWidthChanged()
         {
             #region 测试大小
-            int column = 0;
-            int tempColumn = 0;
+            int hiddenColumns = 0;
+            int visibleColumns = 0;
             foreach (var item in this.dataFileList.Columns)
             {
                 if (item.Visibility == Visibility.Visible)
                 {
-                    tempColumn++;
+                    visibleColumns++;
                 }
             }
             // Counts hidden columns out of six; for example two hidden columns make the name width
             // 0.42 of the grid, and one hidden column makes it 0.21.
-            column = 6 - tempColumn;
+            hiddenColumns = 6 - visibleColumns;
 
-            if (column >= 2)
+            if (hiddenColumns >= 2)
             {
                 foreach (var item in this.m_ConvertList)
                 {
-                    item.FileNameWidth = Math.Round(this.dataFileList.ActualWidth * (0.22 + 0.1 * column), 1);
+                    item.FileNameWidth = Math.Round(this.dataFileList.ActualWidth * (0.22 + 0.1 * hiddenColumns), 1);
                 }
             }
             else
             {
                 foreach (var item in this.m_ConvertList)
                 {
-                    item.FileNameWidth = Math.Round(this.dataFileList.ActualWidth * (0.16 + 0.05 * column), 1);
+                    item.FileNameWidth = Math.Round(this.dataFileList.ActualWidth * (0.16 + 0.05 * hiddenColumns), 1);
                 }
             }
             #endregion
