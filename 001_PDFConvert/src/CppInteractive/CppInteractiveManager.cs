@@ -203,11 +203,10 @@ namespace PDFConvert.CppInteractive
         /// <param name="structType">发送的类型</param>
         /// <param name="strData">发送的数据</param>
         /// <returns>成功或者失败</returns>
-        public static bool SengWin32Message(IntPtr Hwnd, WM_USER_MSG msgType,int structType,string strData)
+        public static bool SendWin32Message(IntPtr Hwnd, WM_USER_MSG msgType,int structType,string strData)
         {
             try
             {
-                int obj = -1;
                 Win32Message win32Message = new Win32Message()
                 {
                     structType = structType,
@@ -216,13 +215,13 @@ namespace PDFConvert.CppInteractive
                 };
                 // wParam carries the same structType as the struct, so the host can tell the
                 // payload kind without reading lParam.
-                obj = SendMessage(Hwnd, (int)msgType, win32Message.structType, ref win32Message);
+                int result = SendMessage(Hwnd, (int)msgType, win32Message.structType, ref win32Message);
 
                 // Only a return of 0 (S_OK) counts as success; any other value, or an exception
                 // from marshalling, gives false.
-                if (System.Enum.TryParse(obj.ToString(), out SoUIReturnEnum soUIReturn))
+                if (System.Enum.TryParse(result.ToString(), out SoUIReturnEnum soUIReturn))
                 {
-                    return soUIReturn == SoUIReturnEnum.S_OK ? true : false;
+                    return soUIReturn == SoUIReturnEnum.S_OK;
                 }
                 else
                 {

@@ -172,7 +172,7 @@ namespace ValdeLia.Helper
             // PresentationSource.FromVisual returns null if the visual is not connected to a
             // presentation source.
             System.Windows.Media.Matrix transformToScreen = PresentationSource.FromVisual(visual).CompositionTarget.TransformFromDevice;
-            return (System.Windows.Point)transformToScreen.Transform(ptPosition);
+            return transformToScreen.Transform(ptPosition);
         }
 
         /// <summary>

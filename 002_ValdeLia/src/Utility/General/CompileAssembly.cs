@@ -93,16 +93,12 @@ namespace ValdeLia.Utility.General
             else
             {
                 File.Delete(assemblyPath);
-                StringBuilder arrErr = new StringBuilder(result.Diagnostics.Length * 1024 );
-                foreach (Diagnostic t in result.Diagnostics)
+                StringBuilder errors = new StringBuilder(result.Diagnostics.Length * 1024 );
+                foreach (Diagnostic diagnostic in result.Diagnostics)
                 {
-                    arrErr.AppendLine(t.GetMessage() ?? "");
+                    errors.AppendLine(diagnostic.GetMessage() ?? "");
                 }
-                throw new Exception(string.Format("所选文件编译有错误{0}{1}", new object[]
-                {
-                    Environment.NewLine,
-                    arrErr
-                }));
+                throw new Exception(string.Format("所选文件编译有错误{0}{1}", Environment.NewLine, errors));
             }
         }
     }
