@@ -493,12 +493,12 @@ namespace PDFConvert
                 {
                     var dlg = new DlgMessageEx();
                     List<Inline> inlineList = new List<Inline>();
-                    Run run1 = new Run("导出成功!" + Environment.NewLine) { FontSize = 14 };
+                    Run titleRun = new Run("导出成功!" + Environment.NewLine) { FontSize = 14 };
                     // Successes are total minus failures, e.g. 5 items with 2 failures shows 3
                     // succeeded, 2 failed.
-                    Run run2 = new Run($"成功{convertNum - failureNum}个,失败{failureNum}个") { Foreground = new BrushConverter().ConvertFromString("#DDDDDD") as Brush };
-                    inlineList.Add(run1);
-                    inlineList.Add(run2);
+                    Run countRun = new Run($"成功{convertNum - failureNum}个,失败{failureNum}个") { Foreground = new BrushConverter().ConvertFromString("#DDDDDD") as Brush };
+                    inlineList.Add(titleRun);
+                    inlineList.Add(countRun);
                     dlg.SetInitValue("提示", inlineList, "前往导出位置", "", false, true, true, true);
                     if (dlg.ShowDialog() == true)
                     {
@@ -637,12 +637,10 @@ namespace PDFConvert
             if (File.Exists(filePath)) list.Add(filePath);
             if (Directory.Exists(filePath))
             {
-                var files = Directory.GetFiles(filePath);
-                list.AddRange(files);
+                list.AddRange(Directory.GetFiles(filePath));
                 foreach (var item in Directory.GetDirectories(filePath))
                 {
-                    var files2 = GetAllFiles(item);
-                    list.AddRange(files2.ToArray());
+                    list.AddRange(GetAllFiles(item));
                 }
             }
             return list;

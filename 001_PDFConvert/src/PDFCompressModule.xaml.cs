@@ -54,14 +54,14 @@ namespace PDFConvert
             System.Drawing.Bitmap bmp = null;
             // Every manifest resource of the assembly is scanned for the logo entry. If several
             // entries match, the last one wins, and if none matches, bmp stays null.
-            Assembly casm = System.Reflection.Assembly.Load("PDFConvert");
-            foreach (var res in casm.GetManifestResourceNames())
+            Assembly assembly = Assembly.Load("PDFConvert");
+            foreach (var res in assembly.GetManifestResourceNames())
             {
-                using ResourceReader rr = new ResourceReader(casm.GetManifestResourceStream(res));
-                var idicator = rr.GetEnumerator();
-                while (idicator.MoveNext())
+                using ResourceReader rr = new ResourceReader(assembly.GetManifestResourceStream(res));
+                var enumerator = rr.GetEnumerator();
+                while (enumerator.MoveNext())
                 {
-                    var entry = (System.Collections.DictionaryEntry)idicator.Current;
+                    var entry = enumerator.Entry;
                     // The key comparison ignores case because resource keys are stored lower-case.
                     if (entry.Key.ToString().ToLower() == "Images/CompressLogo_40.png".ToLower())
                     {

@@ -53,8 +53,7 @@ namespace PDFConvert.Dialog
 				Multiselect = false,
 				Filter = "图片文件 | *.bmp;*.jpg; *.jpeg; *.png; "
 			};
-			bool? showDialog = dialog.ShowDialog();
-			if (showDialog == true && dialog.FileNames.Length > 0)
+			if (dialog.ShowDialog() == true && dialog.FileNames.Length > 0)
 			{
 				ImageStamp = ((BitmapSource)dialog.FileNames[0].SourceFrom()).ToBitmap();
 			}
@@ -175,7 +174,7 @@ namespace PDFConvert.Dialog
 		void Run()
 		{             
 			//用于记录哪些对象已经转换，不再执行
-			List<PdfStamp> IsConvertList = new List<PdfStamp>();
+			List<PdfStamp> previewingStamps = new List<PdfStamp>();
 			while (IsRunTask)
 			{
 				Thread.Sleep(200);
@@ -185,7 +184,7 @@ namespace PDFConvert.Dialog
 				lock (LockObject)
 				{
 					//判断任务中是否有值
-					if (PreviewTaskList.Count <= 0 || ItemInfos.Count() <= 0)
+					if (PreviewTaskList.Count <= 0 || ItemInfos.Length <= 0)
 					{
 						continue;
 					}
@@ -206,11 +205,11 @@ namespace PDFConvert.Dialog
 
 					// This stamp is already rendering. It leaves the list in its task's finally
 					// block.
-					if (IsConvertList.Contains(newPdfStamp))
+					if (previewingStamps.Contains(newPdfStamp))
 					{
 						continue;
 					}
-					IsConvertList.Add(newPdfStamp);
+					previewingStamps.Add(newPdfStamp);
 
 					// Each preview gets its own token. Cancelling it stops that stamp's image task
 					// and sets AddStampCancel.
@@ -259,10 +258,7 @@ namespace PDFConvert.Dialog
 									//UI变量赋值
 									SoftUtility.Dispatcher.Invoke(() =>
 									{
-										var bitmapImage = imagesDir.SourceFrom();
-										ImageSource source = bitmapImage;
-										PreviewImage = bitmapImage;
-										return source;
+										PreviewImage = imagesDir.SourceFrom();
 									});
 
 									if (File.Exists(copypdf))
@@ -287,7 +283,7 @@ namespace PDFConvert.Dialog
 								lock (LockObject)
 								{
 									PreviewTaskList.Remove(newPdfStamp);
-									IsConvertList.Remove(newPdfStamp);
+									previewingStamps.Remove(newPdfStamp);
 								}
 							}
 

@@ -174,11 +174,10 @@ namespace PDFConvert.Dialog
 		/// <summary>
 		/// 根据不同的输入得到结果
 		/// </summary>
-		private void UpdateSelectValue(string TextBoxName, string value)
+		private void UpdateSelectValue(string name, string value)
 		{
 			try
 			{
-				string name = TextBoxName;
 				if (!string.IsNullOrWhiteSpace(name))
 				{
 					string val = value.Trim();
